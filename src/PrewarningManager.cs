@@ -6,7 +6,7 @@ using System.Data.OleDb;
 using Microsoft.Win32;
 using ESRI.ArcGIS.Analyst3D;
 
-using IXVOTEC.MetadataLibrary;
+using IXVOTEC.MSRP.MetadataLib;
 using IXVOTEC.MSRP.ServerCommon;
 
 namespace IXVOTEC.MSRP.WFPServer

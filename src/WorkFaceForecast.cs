@@ -7,7 +7,7 @@ using System.Collections;
 using IXVOTEC.MSRP.MetadataLib;
 using IXVOTEC.MSRP.SubSystemManager;
 using IXVOTEC.MSRP.WFPCommon;
-using GAPCommon;
+using IXVOTEC.MSRP.GAPCommon;
 
 namespace IXVOTEC.MSRP.WFPServer
 {

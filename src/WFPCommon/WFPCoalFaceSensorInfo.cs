@@ -1,0 +1,9 @@
+namespace IXVOTEC.MSRP.WFPCommon
+{
+    /// <summary>
+    /// 采煤工作面实时监测数据
+    /// </summary>
+    public class WFPCoalFaceSensorInfo : WFPFaceSensorInfo<EnumCoalFaceSensorType>
+    {
+    }
+}
