@@ -775,9 +775,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 IPolyline pCoalFaceLine = GetCoalFaceLine(pMemoryMap, WorkFaceCode, WorkLogID, out pGolfPolygon1);
                 if (pCoalFaceLine == null) return System.Int16.MaxValue;
 
-                // This layer is resolved with the polyline geometry type, whereas the dug-face
-                // method uses the polygon one for the same layer name.
-                strLayerName = ZipClassName.GetLayerFullName(EnumLayerName.LOffsetAreaBondary, CoalSeamCode, EnumGeometryType.Polyline);
+                strLayerName = ZipClassName.GetLayerFullName(EnumLayerName.LOffsetAreaBondary, CoalSeamCode, EnumGeometryType.Polygon);
                 IFeatureLayer pTetocBoundLayer = ServerMapEntity.GetLayerByName(pMemoryMap, strLayerName) as IFeatureLayer;
                 return LineDistToTetcBoundArea(pGolfPolygon1, pCoalFaceLine, pTetocBoundLayer, SpatialGuiDirect);
             }

@@ -57,7 +57,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 LogInfo.Unit = KJASensorInfo.ProSensorUnit;
                 LogInfo.Lc = KJASensorInfo.ProMaxMeasure;
                 LogInfo.Upddz = (int)KJASensorInfo.ProUpddz;
-                LogInfo.Downddz = (int)KJASensorInfo.ProDowndfz;
+                LogInfo.Downddz = (int)KJASensorInfo.ProDownddz;
                 LogInfo.Updfz = (int)KJASensorInfo.ProUpdfz;
                 LogInfo.Downdfz = (int)KJASensorInfo.ProDowndfz;
                 LogInfo.UpAlarm = (int)KJASensorInfo.ProUpAlarm;
@@ -100,7 +100,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 LogInfo.Unit = KJASensorInfo.ProSensorUnit;
                 LogInfo.Lc = KJASensorInfo.ProMaxMeasure;
                 LogInfo.Upddz = (int)KJASensorInfo.ProUpddz;
-                LogInfo.Downddz = (int)KJASensorInfo.ProDowndfz;
+                LogInfo.Downddz = (int)KJASensorInfo.ProDownddz;
                 LogInfo.Updfz = (int)KJASensorInfo.ProUpdfz;
                 LogInfo.Downdfz = (int)KJASensorInfo.ProDowndfz;
                 LogInfo.UpAlarm = (int)KJASensorInfo.ProUpAlarm;

@@ -468,7 +468,7 @@ namespace IXVOTEC.MSRP.WFPServer
                         if (EnumForecastSynGradeSpatial != EnumForecastSynGrade.Red)
                             EnumForecastSynGradeSpatial = EnumForecastSynCurGradeGui;
                         string RedAlertInfo5 = "\"" + myGui.GuiChName + "\"为" + CurGuiDestValue.ToString("0.00") + "米";
-                        SortedList<int, string> RedSpatialGuiNameList = EnumGuiEffectTypeGuiNameList[EnumGuiEffectType.Time];
+                        SortedList<int, string> RedSpatialGuiNameList = EnumGuiEffectTypeGuiNameList[EnumGuiEffectType.Spatial];
                         if (!RedSpatialGuiNameList.ContainsKey(myGuiID))
                             RedSpatialGuiNameList.Add(myGuiID, RedAlertInfo5);
                     }
@@ -704,6 +704,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     m_GuiGatherTime
                 );
                 CurWFForecastResultInfo.ResultDescription = Format_ResultDescription;
+                m_CurForecastResultInfo = CurWFForecastResultInfo;
                 return CurWFForecastResultInfo;
             }
             catch (Exception e)
@@ -714,8 +715,7 @@ namespace IXVOTEC.MSRP.WFPServer
         }
 
         /// <summary>
-        /// This property returns m_CurForecastResultInfo, which is not set anywhere in this class.
-        /// It stays null after DoForecast.
+        /// The result of the last DoForecast that completed; null before the first.
         /// </summary>
         public WFForecastResultInfo CurForecastResultInfo
         {
@@ -792,7 +792,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     }
                 }
         
-                foreach (DataRow CurRow in CurGuiDataInfo.BoreGuiDataTable.Rows)
+                foreach (DataRow CurRow in CurGuiDataInfo.BoreDepthGuiDataTable.Rows)
                 {
                     int GuiID = (int)CurRow["GuiID"];
                     WFPGuiBaseInfo CurWFPGuiBaseInfo = CurGuiDataInfo.GetGuiInfo(GuiID);

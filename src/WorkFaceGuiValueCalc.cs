@@ -711,9 +711,7 @@ namespace IXVOTEC.MSRP.WFPServer
                         return false;
                     foreach (int BoreRID in m_AllValidBoreInfo)
                     {
-                        // The argument order here is (GuiID, BoreRID, value), while other per-bore
-                        // calls in this class pass BoreRID first.
-                        m_CurWorkFaceGuiDataInfo.AddNewGuiValue(CurQunGuiInfo.GuiID, BoreRID, temValue);
+                        m_CurWorkFaceGuiDataInfo.AddNewGuiValue(BoreRID, CurQunGuiInfo.GuiID, temValue);
                     }
                 }
                 else if (CurQunGuiInfo.OuterRefType == EnumGuiValueOuterRefType.LastBoreHoleGui)
