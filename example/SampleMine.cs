@@ -62,10 +62,6 @@ namespace IXVOTEC.MSRP.WFPServer.Example
             pDangerAreas.AddFeature(Box(100, 320, 140, 360), 1);
             AddLayer(pMap, SeamLayerName(EnumLayerName.LOutbTunnelDngArea, EnumGeometryType.Polygon), pDangerAreas);
 
-            FeatureClass pTectonicBounds = new FeatureClass(("EffectType", typeof(int)));
-            pTectonicBounds.AddFeature(Box(150, 100, 350, 250), 0);
-            AddLayer(pMap, SeamLayerName(EnumLayerName.LOffsetAreaBondary, EnumGeometryType.Polygon), pTectonicBounds);
-
             // 区域网格: 100 m cells, OBJECTID = row * 5 + column + 1 from the south-west
             FeatureClass pGeoCells = new FeatureClass();
             for (int row = 0; row < 4; row++)
@@ -126,7 +122,7 @@ namespace IXVOTEC.MSRP.WFPServer.Example
             return ZipClassName.GetLayerFullName(LayerName, CoalSeamCode, GeometryType);
         }
 
-        private static void AddLayer(MapClass pMap, string LayerName, FeatureClass pFeatureClass)
+        public static void AddLayer(MapClass pMap, string LayerName, FeatureClass pFeatureClass)
         {
             pMap.AddLayer(new FeatureLayerClass(LayerName, pFeatureClass));
         }

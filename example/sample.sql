@@ -34,6 +34,8 @@ INSERT INTO WFPGuiCatalog (GuiID, GuiEnName, GuiChName, GuiProcessType, OuterRef
     VALUES (7, 'HM', '煤层厚度', 4, 0, 'HM');
 INSERT INTO WFPGuiCatalog (GuiID, GuiEnName, GuiChName, GuiPropertyType, GuiEffectType, GuiInputType) VALUES (8, 'PK', '喷孔', 1, 3, 1);
 INSERT INTO WFPGuiCatalog (GuiID, GuiEnName, GuiChName, GuiPropertyType, GuiEffectType, GuiInputType) VALUES (9, 'MP', '煤炮声', 1, 3, 1);
+INSERT INTO WFPGuiCatalog (GuiID, GuiEnName, GuiChName, GuiProcessType, DestineFuncName)
+    VALUES (10, 'DNG', '位于突出危险区', 3, 'IsInOutburstDanagerArea');
 
 -- 临界值 (every face) and options
 INSERT INTO WFPQunGuiValue (GuiID, CriticalValue) VALUES (1, 6.0);

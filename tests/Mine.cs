@@ -23,7 +23,8 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
 {
     /// <summary>
     /// The sample mine of the example, plus dug face DF201 (170 m dug along design tunnel 1 at Y = 310, on built
-    /// roadway 3), cross-cut XC301 (60 m along design tunnel 2, 20 m under the seam) and a sensor layer.
+    /// roadway 3), cross-cut XC301 (60 m along design tunnel 2, 20 m under the seam), a tectonic bound
+    /// (X 150..350, Y 100..250) and a sensor layer.
     /// </summary>
     internal static class Mine
     {
@@ -140,6 +141,10 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
             ((FeatureClass)((IFeatureLayer)ServerMapEntity.GetLayerByName(pMap,
                 ZipClassName.GetLayerFullName(EnumLayerName.LRoadWay, EnumGeometryType.Polyline))).FeatureClass).AddFeature(SampleMine.Line(0, 310, 170, 310));
 
+            FeatureClass pTectonicBounds = new FeatureClass(("EffectType", typeof(int)));
+            pTectonicBounds.AddFeature(SampleMine.Box(150, 100, 350, 250), 0);
+            SampleMine.AddLayer(pMap, SampleMine.SeamLayerName(EnumLayerName.LOffsetAreaBondary, EnumGeometryType.Polygon), pTectonicBounds);
+
             FeatureClass pDesignTunnels = new FeatureClass();
             pDesignTunnels.AddFeature(SampleMine.Line(0, 310, 400, 310));
             IPointCollection pCrossCut = new PolylineClass();
@@ -147,7 +152,7 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
             pCrossCut.AddPoint(new PointClass(350, 150, -320), ref missing, ref missing);
             pCrossCut.AddPoint(new PointClass(350, 350, -310), ref missing, ref missing);
             pDesignTunnels.AddFeature((IGeometry)pCrossCut);
-            pMap.AddLayer(new FeatureLayerClass(ZipClassName.GetLayerFullName(EnumLayerName.LPlanTunnel, EnumGeometryType.Polyline), pDesignTunnels));
+            SampleMine.AddLayer(pMap, ZipClassName.GetLayerFullName(EnumLayerName.LPlanTunnel, EnumGeometryType.Polyline), pDesignTunnels);
 
             FeatureClass pSensors = new FeatureClass(("CODE", typeof(string)), ("ADDRESS", typeof(string)), ("TYPE", typeof(int)),
                 ("UNIT", typeof(string)), ("LC", typeof(double)), ("UPDDZ", typeof(int)), ("DOWNDDZ", typeof(int)), ("UPDFZ", typeof(int)),
@@ -155,7 +160,7 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
             pSensors.AddFeature(new PointClass(200, 150, -293), "t101", "101回风", 1, "%", 4.0, 1, 0, 1, 0, SampleMine.MineCode);
             pSensors.AddFeature(new PointClass(170, 310, -288), "T201", "201掘进头", 1, "%", 4.0, 1, 0, 1, 0, SampleMine.MineCode);
             pSensors.AddFeature(new PointClass(100, 310, -286), "T202", "201回风", 1, "%", 4.0, 1, 0, 1, 0, SampleMine.MineCode);
-            pMap.AddLayer(new FeatureLayerClass(ZipClassName.GetLayerFullName(EnumLayerName.El_Layer_Sensor, EnumGeometryType.Point), pSensors));
+            SampleMine.AddLayer(pMap, ZipClassName.GetLayerFullName(EnumLayerName.El_Layer_Sensor, EnumGeometryType.Point), pSensors);
             return pMap;
         }
     }

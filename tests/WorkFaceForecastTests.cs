@@ -28,9 +28,9 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         {
             // DF201 is 30 m from the outburst danger area (orange band 20..50 m); T was above 90% of its limit three runs running.
             Mine.Reset(Mine.Gui("GuiID, GuiEnName, GuiChName, GuiProcessType, GuiEffectType, DestineFuncName",
-                    "10, 'DZ', '距突出危险区', 3, 1, 'GetDistToOutburstDanagerAreaIn'"),
-                Mine.Gui("GuiID, GuiEnName, GuiChName, GuiProcessType, GuiEffectType", "11, 'T', '钻孔瓦斯衰减', 1, 2"),
-                "INSERT INTO WFPQunGuiValue (GuiID, CriticalValue) VALUES (11, 10);", Mine.History("DF201", 5, 11, 9.5, 9.6, 9.7));
+                    "20, 'DZ', '距突出危险区', 3, 1, 'GetDistToOutburstDanagerAreaIn'"),
+                Mine.Gui("GuiID, GuiEnName, GuiChName, GuiProcessType, GuiEffectType", "21, 'T', '钻孔瓦斯衰减', 1, 2"),
+                "INSERT INTO WFPQunGuiValue (GuiID, CriticalValue) VALUES (21, 10);", Mine.History("DF201", 5, 21, 9.5, 9.6, 9.7));
 
             WFForecastResultInfo pResult = Mine.Forecast(Mine.Calc(Mine.DugFace, 13)).DoForecast();
 
@@ -41,12 +41,12 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         [Fact]
         public void GetGuiInfoByEffectTypeCountsBoreAndBoreDepthRowsOnce()
         {
-            Mine.Reset("INSERT INTO TblBoreGuiData (BoreID, GuiID, OperationLogID, GuiDestValue, UseState) VALUES (31, 20, 3, 1, 0);" +
-                "INSERT INTO TblBoreDepthGuiData (BoreID, Depth, GuiID, OperationLogID, GuiDestValue, UseState) VALUES (31, 4, 21, 3, 2, 0);");
+            Mine.Reset("INSERT INTO TblBoreGuiData (BoreID, GuiID, OperationLogID, GuiDestValue, UseState) VALUES (31, 30, 3, 1, 0);" +
+                "INSERT INTO TblBoreDepthGuiData (BoreID, Depth, GuiID, OperationLogID, GuiDestValue, UseState) VALUES (31, 4, 31, 3, 2, 0);");
             List<WFPGuiBaseInfo> AllGuiInfo = new List<WFPGuiBaseInfo>
             {
-                new QulGuiInfo { GuiID = 20, GuiEnName = "B", GuiDimensionType = EnumGuiDimensionType.BoreGui, GuiEffectType = EnumGuiEffectType.Qualitive },
-                new QulGuiInfo { GuiID = 21, GuiEnName = "D", GuiDimensionType = EnumGuiDimensionType.BoreDepthGui, GuiEffectType = EnumGuiEffectType.Qualitive }
+                new QulGuiInfo { GuiID = 30, GuiEnName = "B", GuiDimensionType = EnumGuiDimensionType.BoreGui, GuiEffectType = EnumGuiEffectType.Qualitive },
+                new QulGuiInfo { GuiID = 31, GuiEnName = "D", GuiDimensionType = EnumGuiDimensionType.BoreDepthGui, GuiEffectType = EnumGuiEffectType.Qualitive }
             };
             WorkFaceGuiDataInfo pData = new WorkFaceGuiDataInfo(Mine.CoalFace, EnumWorkFaceAdvanceType.Recovery, Mine.StepType, 3, AllGuiInfo,
                 new List<int> { 31 }, SampleMine.NewestGeneralRID);
@@ -60,8 +60,8 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
 
             Assert.Equal(2, nCount);
             Assert.Equal(3, nScoreSum);
-            Assert.Equal(new[] { 20 }, GuiIDList[EnumQulGuiScore.Weak]);
-            Assert.Equal(new[] { 21 }, GuiIDList[EnumQulGuiScore.Medium]);
+            Assert.Equal(new[] { 30 }, GuiIDList[EnumQulGuiScore.Weak]);
+            Assert.Equal(new[] { 31 }, GuiIDList[EnumQulGuiScore.Medium]);
         }
     }
 }
