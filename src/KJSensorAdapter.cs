@@ -200,8 +200,8 @@ namespace IXVOTEC.MSRP.WFPServer
                         // 图面上有,监测系统没有传感器,将其记录到删除中,用于发送給其它结点.
                         SensorUpdateInfoForToMonitor.SaveToDB();
                         DeleteCount++;
-                        // CheckResultList gathers the codes already recorded as deleted or
-                        // updated, so that the add pass below skips them.
+                        // CheckResultList gathers the codes found on the map, so that the add pass
+                        // below skips them.
                         if (!CheckResultList.Contains(code))
                             CheckResultList.Add(code);
                     }
@@ -217,9 +217,9 @@ namespace IXVOTEC.MSRP.WFPServer
                             AllSensorInfo.RefSensorOID = SensorUpdateInfoForToMonitor.RefSensorOID;
                             AllSensorInfo.SaveToDB();
                             UpdateCount++;
-                            if (!CheckResultList.Contains(code))
-                                CheckResultList.Add(code);
                         }
+                        if (!CheckResultList.Contains(code))
+                            CheckResultList.Add(code);
                     }
                     pFeature = pSensorFeatureCursor.NextFeature();
 

@@ -720,9 +720,9 @@ namespace IXVOTEC.MSRP.WFPServer
                 // constructor records when indicator data were collected.
                 m_CurSirenResultInfo = new WFPCommon.WFSirenResultInfo(m_CurWorkFaceInfo, workFaceSynGrade, m_CurPrewarningStepType, m_NewestWorkLogID, DateTime.Now, m_PrewarningBurstType, m_GuiGatherTime);
                 m_CurSirenResultInfo.ResultDetailInfo = detailResultInfoList;
-                // Every appended warning ends with a comma, so the last character is removed. An
-                // empty message is left as it is.
-                if (precuationMessage.Length > 0)
+                // Every appended warning ends with a comma, so the last comma is removed; the methane
+                // message has none, and an empty message is left as it is.
+                if (precuationMessage.EndsWith(","))
                     precuationMessage = precuationMessage.Substring(0, precuationMessage.Length - 1);
                 m_CurSirenResultInfo.ResultDescription = precuationMessage;
                 return m_CurSirenResultInfo;
