@@ -30,7 +30,6 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
     {
         public static readonly IMap Map = BuildMap();
         public static readonly ServerMapEntity MapEntity = new ServerMapEntity(Map);
-        private static int m_DatabaseCount = 0;
 
         public static WorkFaceBaseInfo CoalFace { get { return Face(SampleMine.CoalFaceCode, EnumWorkFaceType.Coal); } }
         public static WorkFaceBaseInfo DugFace { get { return Face("DF201", EnumWorkFaceType.Dug); } }
@@ -46,8 +45,7 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         /// </summary>
         public static void Reset(params string[] Sql)
         {
-            string strFile = Path.Combine(Path.GetTempPath(), "wfp-test-" + Environment.ProcessId + "-" + ++m_DatabaseCount + ".db");
-            MSRPBaseConfig.Instance.MSRPSdeDBConnString = SampleMine.CreateDatabase(strFile);
+            MSRPBaseConfig.Instance.MSRPSdeDBConnString = SampleMine.CreateDatabase(Path.Combine(Path.GetTempPath(), "wfp-test-" + Environment.ProcessId + ".db"));
             Execute("INSERT INTO WFPDugFace VALUES ('DF201', 3, 1); INSERT INTO WFPDugFace VALUES ('XC301', NULL, 2);" +
                 "INSERT INTO WFPDugLog VALUES (11, 'DF201', 80); INSERT INTO WFPDugLog VALUES (12, 'DF201', 40);" +
                 "INSERT INTO WFPDugLog VALUES (13, 'DF201', 50); INSERT INTO WFPDugLog VALUES (21, 'XC301', 60);");
@@ -157,9 +155,9 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
             FeatureClass pSensors = new FeatureClass(("CODE", typeof(string)), ("ADDRESS", typeof(string)), ("TYPE", typeof(int)),
                 ("UNIT", typeof(string)), ("LC", typeof(double)), ("UPDDZ", typeof(int)), ("DOWNDDZ", typeof(int)), ("UPDFZ", typeof(int)),
                 ("DOWNDFZ", typeof(int)), ("MINECODE", typeof(string)));
-            pSensors.AddFeature(new PointClass(200, 150, -293), "t101", "101回风", 1, "%", 4.0, 1, 0, 1, 0, SampleMine.MineCode);
-            pSensors.AddFeature(new PointClass(170, 310, -288), "T201", "201掘进头", 1, "%", 4.0, 1, 0, 1, 0, SampleMine.MineCode);
-            pSensors.AddFeature(new PointClass(100, 310, -286), "T202", "201回风", 1, "%", 4.0, 1, 0, 1, 0, SampleMine.MineCode);
+            pSensors.AddFeature(new PointClass(200, 150, -293), "t101", "101回风", 1, "%", 4.0, 1, 0, 1, 1, SampleMine.MineCode);
+            pSensors.AddFeature(new PointClass(170, 310, -288), "T201", "201掘进头", 1, "%", 4.0, 1, 0, 1, 1, SampleMine.MineCode);
+            pSensors.AddFeature(new PointClass(100, 310, -286), "T202", "201回风", 1, "%", 4.0, 1, 0, 1, 1, SampleMine.MineCode);
             SampleMine.AddLayer(pMap, ZipClassName.GetLayerFullName(EnumLayerName.El_Layer_Sensor, EnumGeometryType.Point), pSensors);
             return pMap;
         }

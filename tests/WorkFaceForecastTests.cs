@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using IXVOTEC.MSRP.MetadataLib;
 using IXVOTEC.MSRP.WFPCommon;
 using IXVOTEC.MSRP.WFPServer.Example;
@@ -23,14 +24,48 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
             Assert.Same(pResult, pForecast.CurForecastResultInfo);
         }
 
+        private const string CDistanceGui = "INSERT INTO WFPGuiCatalog (GuiID, GuiEnName, GuiChName, GuiProcessType, GuiEffectType, DestineFuncName) " +
+            "VALUES (20, 'DZ', '距突出危险区', 3, 1, 'GetDistToOutburstDanagerAreaIn');";
+        private const string CTimeGui = "INSERT INTO WFPGuiCatalog (GuiID, GuiEnName, GuiChName, GuiProcessType, GuiEffectType) " +
+            "VALUES (21, 'T', '钻孔瓦斯衰减', 1, 2); INSERT INTO WFPQunGuiValue (GuiID, CriticalValue) VALUES (21, 10);";
+        private const string CRedPostfix = "，本系统判断该工作面发生突出危险的趋势较强";
+        private const string COrangePostfix = "，本系统判断该工作面有发生突出危险的趋势";
+
+        [Theory]
+        // raw data: the sample's SMAX (limit 6) over 80% of it, not over 90%, and not rising, three runs running
+        [InlineData("CF101", 3, "UPDATE enumWFPPreDetTableRO SET GuiDestValue=5.3-PreMasterID*0.1 WHERE GuiID=3;", "", EnumForecastSynGrade.Yellow,
+            "最大钻屑量值虽未超过其临界值，但其连续3个预测循环均超过其临界值的80.00％，煤炮声小，根据上述状况")]
+        // time: T (limit 10) over 90%, or over 80% and not rising, three runs running
+        [InlineData("DF201", 13, CTimeGui, "9.5 9.6 9.7", EnumForecastSynGrade.Red,
+            "钻孔瓦斯衰减值虽未超过其临界值，但其连续3个预测循环均超过其临界值的90.00％" + CRedPostfix)]
+        [InlineData("DF201", 13, CTimeGui, "8.5 8.2 8.1", EnumForecastSynGrade.Yellow,
+            "钻孔瓦斯衰减值虽未超过其临界值，但其连续3个预测循环均超过其临界值的80.00％" + COrangePostfix)]
+        // spatial: DF201 is 15 m from the outburst danger area after log 14 (red under 20 m), 30 m after log 13 (orange 20..50 m)
+        [InlineData("DF201", 14, CDistanceGui + "INSERT INTO WFPDugLog VALUES (14, 'DF201', 15);", "", EnumForecastSynGrade.Red,
+            "\"距突出危险区\"为15.00米" + CRedPostfix)]
+        [InlineData("DF201", 13, CDistanceGui, "", EnumForecastSynGrade.Yellow, "\"距突出危险区\"为30.00米" + COrangePostfix)]
+        // qualitative: 喷孔 有 (score 2) and 煤炮声 小 (1) are red by rule 10; 煤炮声 小 alone is orange by rule 12
+        [InlineData("CF101", 3, "DELETE FROM enumWFPPreDetTableRO WHERE GuiID=3; UPDATE TblWFPGuiData SET GuiSrcValue=2 WHERE GuiID=8;", "",
+            EnumForecastSynGrade.Red, "有喷孔现象，煤炮声小，根据上述状况本系统判断该工作面发生突出危险的趋势较强")]
+        [InlineData("CF101", 3, "DELETE FROM enumWFPPreDetTableRO WHERE GuiID=3;", "", EnumForecastSynGrade.Yellow, "煤炮声小" + COrangePostfix)]
+        public void EachGroupHasItsRedAndOrangeRule(string FaceCode, int WorkLogID, string Sql, string TimeGuiHistory,
+            EnumForecastSynGrade Expected, string DescriptionStart)
+        {
+            double[] History = TimeGuiHistory.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(double.Parse).ToArray();
+            Mine.Reset(Sql, Mine.History(FaceCode, 5, 21, History));
+            WorkFaceBaseInfo pFace = FaceCode == "CF101" ? Mine.CoalFace : Mine.DugFace;
+
+            WFForecastResultInfo pResult = Mine.Forecast(Mine.Calc(pFace, WorkLogID)).DoForecast();
+
+            Assert.Equal(Expected, pResult.SynGrade);
+            Assert.StartsWith(DescriptionStart, pResult.ResultDescription);
+        }
+
         [Fact]
         public void SpatialAlertsAreWordedInTheirOwnGroupAfterTheTimeGroup()
         {
             // DF201 is 30 m from the outburst danger area (orange band 20..50 m); T was above 90% of its limit three runs running.
-            Mine.Reset(Mine.Gui("GuiID, GuiEnName, GuiChName, GuiProcessType, GuiEffectType, DestineFuncName",
-                    "20, 'DZ', '距突出危险区', 3, 1, 'GetDistToOutburstDanagerAreaIn'"),
-                Mine.Gui("GuiID, GuiEnName, GuiChName, GuiProcessType, GuiEffectType", "21, 'T', '钻孔瓦斯衰减', 1, 2"),
-                "INSERT INTO WFPQunGuiValue (GuiID, CriticalValue) VALUES (21, 10);", Mine.History("DF201", 5, 21, 9.5, 9.6, 9.7));
+            Mine.Reset(CDistanceGui, CTimeGui, Mine.History("DF201", 5, 21, 9.5, 9.6, 9.7));
 
             WFForecastResultInfo pResult = Mine.Forecast(Mine.Calc(Mine.DugFace, 13)).DoForecast();
 
