@@ -26,7 +26,7 @@ namespace IXVOTEC.MSRP.MetadataLib
         public bool IsDirectPrewarning { get; set; }
 
         /// <summary>
-        /// 数据库中的指标编目, 按GuiID排列: 数值指标为QunGuiInfo, 有限选择指标为QulGuiInfo
+        /// 数据库中的指标编目, 按GuiID排列 (the order the values are computed in): 数值指标为QunGuiInfo, 有限选择指标为QulGuiInfo
         /// </summary>
         public static List<WFPGuiBaseInfo> GetAllGuiInfo()
         {
