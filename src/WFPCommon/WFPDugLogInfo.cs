@@ -38,9 +38,7 @@ namespace IXVOTEC.MSRP.WFPCommon
         /// </summary>
         public IPoint GetDugFaceCurPos(IFeatureLayer pDesignTunnelLayer)
         {
-            IPoint pDugFacePos = new PointClass();
-            GetDesignTunnel(pDesignTunnelLayer).QueryPoint(esriSegmentExtension.esriNoExtension, m_DugedLength, false, pDugFacePos);
-            return pDugFacePos;
+            return GetDugFaceCurPos(GetDesignTunnel(pDesignTunnelLayer));
         }
 
         /// <summary>
@@ -61,8 +59,15 @@ namespace IXVOTEC.MSRP.WFPCommon
                 if (dAlong >= m_DugedLength) break;
                 pDugedPoints.AddPoint(pVertex, ref missing, ref missing);
             }
-            pDugedPoints.AddPoint(GetDugFaceCurPos(pDesignTunnelLayer), ref missing, ref missing);
+            pDugedPoints.AddPoint(GetDugFaceCurPos(pTunnel), ref missing, ref missing);
             return (IPolyline)pDugedPoints;
+        }
+
+        private IPoint GetDugFaceCurPos(IPolyline pTunnel)
+        {
+            IPoint pDugFacePos = new PointClass();
+            pTunnel.QueryPoint(esriSegmentExtension.esriNoExtension, m_DugedLength, false, pDugFacePos);
+            return pDugFacePos;
         }
 
         private IPolyline GetDesignTunnel(IFeatureLayer pDesignTunnelLayer)

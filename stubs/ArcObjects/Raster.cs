@@ -72,8 +72,13 @@ namespace ESRI.ArcGIS.Analyst3D
         private const int CRayStepsPerCell = 4;
 
         private RasterClass m_Raster;
+        private double m_MaxAbsZ;
 
-        public void PutRaster(IRaster raster, int band) { m_Raster = (RasterClass)raster; }
+        public void PutRaster(IRaster raster, int band)
+        {
+            m_Raster = (RasterClass)raster;
+            m_MaxAbsZ = m_Raster.Values.Cast<double>().Max(z => Math.Abs(z));
+        }
 
         /// <summary>Z between the four nearest cell centres; NaN off the raster's extent.</summary>
         public double get_Z(double x, double y)
@@ -103,7 +108,7 @@ namespace ESRI.ArcGIS.Analyst3D
             // No point of the surface lies farther from the origin than this.
             double dWidth = m_Raster.Width * m_Raster.CellSize, dHeight = m_Raster.Height * m_Raster.CellSize;
             double dReach = Math.Abs(o.X - m_Raster.Left) + Math.Abs(o.Y - m_Raster.Top) + dWidth + dHeight
-                + Math.Abs(o.Z) + m_Raster.Values.Cast<double>().Max(z => Math.Abs(z));
+                + Math.Abs(o.Z) + m_MaxAbsZ;
             double dStep = m_Raster.CellSize / CRayStepsPerCell;
             double tLast = double.NaN, gapLast = double.NaN;
             for (double t = 0; t <= dReach; t += dStep)
