@@ -334,14 +334,12 @@ namespace IXVOTEC.MSRP.WFPServer
                     {
                         IPolygon pGolfPolygon = pFeature.ShapeCopy as IPolygon;
                         IRelationalOperator pRela = (IRelationalOperator)pGolfPolygon;
-                        // True when the roadway touches or enters this danger polygon.
-                        bool IsOutPut = !pRela.Disjoint(pCoalFaceLine);
+                        // True when the roadway stays outside this danger polygon.
+                        bool IsOutPut = pRela.Disjoint(pCoalFaceLine);
 
-                        // WithinArea expects the roadway to be outside the zone and OutArea
-                        // expects it inside; a mismatch ends the search with Int16.MaxValue as the
-                        // sentinel for "not applicable".
-                        if ((IsOutPut && SpatialGuiDirect == EnumSpatialGuiDirect.WithinArea) ||
-                            (!IsOutPut && SpatialGuiDirect == EnumSpatialGuiDirect.OutArea))
+                        // OutArea expects the roadway outside every zone; one it meets ends the
+                        // search with Int16.MaxValue as the sentinel for "not applicable".
+                        if (!IsOutPut && SpatialGuiDirect == EnumSpatialGuiDirect.OutArea)
                         {
                             return System.Int16.MaxValue;
                         }
@@ -440,12 +438,9 @@ namespace IXVOTEC.MSRP.WFPServer
                     IRelationalOperator pRela = (IRelationalOperator)pPolygon;
                     if (pGolfPolygon != null)
                     {
-                        // Here Disjoint is used directly, so the sense of IsOutPut is the reverse
-                        // of that in the point-based methods.
                         bool IsOutPut = pRela.Disjoint(pGolfPolygon);
 
-                        if ((IsOutPut && SpatialGuidirect == EnumSpatialGuiDirect.WithinArea) ||
-                            (!IsOutPut && SpatialGuidirect == EnumSpatialGuiDirect.OutArea))
+                        if (!IsOutPut && SpatialGuidirect == EnumSpatialGuiDirect.OutArea)
                         {
                             return System.Int16.MaxValue;
                         }
@@ -477,9 +472,7 @@ namespace IXVOTEC.MSRP.WFPServer
 
                     pFeature = pFeaIn.NextFeature();
                 }
-                // The reverse of the point-based methods: only WithinArea returns the distance
-                // here.
-                if (SpatialGuidirect == EnumSpatialGuiDirect.WithinArea) return dblDist;
+                if (SpatialGuidirect != EnumSpatialGuiDirect.WithinArea) return dblDist;
                 return 0;
             }
             catch (Exception)
@@ -515,8 +508,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     if (pGolfPolygon != null)
                     {
                         bool IsOutPut = pRela.Disjoint(pGolfPolygon);
-                        if ((IsOutPut && SpatialGuiDirect == EnumSpatialGuiDirect.WithinArea) ||
-                            (!IsOutPut && SpatialGuiDirect == EnumSpatialGuiDirect.OutArea))
+                        if (!IsOutPut && SpatialGuiDirect == EnumSpatialGuiDirect.OutArea)
                         {
                             return System.Int16.MaxValue;
                         }
@@ -547,7 +539,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     pFeature = pFeaCur.NextFeature();
                 }
 
-                if (SpatialGuiDirect == EnumSpatialGuiDirect.WithinArea)
+                if (SpatialGuiDirect != EnumSpatialGuiDirect.WithinArea)
                     return dblDist;
                 else return System.Int16.MaxValue;
             }
@@ -723,10 +715,9 @@ namespace IXVOTEC.MSRP.WFPServer
                     {
                         IPolygon pTetocBoundPolygon = pFeature.ShapeCopy as IPolygon;
                         IRelationalOperator pRela = (IRelationalOperator)pTetocBoundPolygon;
-                        bool IsOutPut = !pRela.Disjoint(pLine);
+                        bool IsOutPut = pRela.Disjoint(pLine);
 
-                        if ((IsOutPut && SpatialGuiDirect == EnumSpatialGuiDirect.WithinArea) ||
-                            (!IsOutPut && SpatialGuiDirect == EnumSpatialGuiDirect.OutArea))
+                        if (!IsOutPut && SpatialGuiDirect == EnumSpatialGuiDirect.OutArea)
                         {
                             return System.Int16.MaxValue;
                         }

@@ -286,9 +286,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     IPoint pCurDugFacePos = AOMapSupport.GetDugFacePos(
                     m_pMemoryMap, CurWorkFaceInfo.WorkFaceCode, WorkLogID);
 
-                    // A dug face always yields 0 here; the position lookup above still runs and
-                    // can throw, which is logged.
-                    ReturnValue = 0;
+                    ReturnValue = AOMapSupport.GetRasterZ(pRasterLayer_1, pCurDugFacePos);
                 }
 
                 return ReturnValue;
@@ -699,9 +697,8 @@ namespace IXVOTEC.MSRP.WFPServer
                 // 32767 is the no-value result used throughout this class, so a failed distance
                 // lookup counts as outside the area rather than inside it.
                 if (Math.Abs(ReturnValue - 32767) < (1.0E-5)) return 0;
-                // Only a distance of zero or below counts as inside: for example 0 or -3.2 returns
-                // 1, while 0.5 returns 0.
-                if (ReturnValue > (1.0E-5)) return 0;
+                // The WithinArea answer 1 means inside; any other answer means outside.
+                if (Math.Abs(ReturnValue - 1) > (1.0E-5)) return 0;
                 return 1;
             }
             catch (Exception ex)
@@ -834,9 +831,8 @@ namespace IXVOTEC.MSRP.WFPServer
                 // 32767 is the no-value result used throughout this class, so a failed boundary
                 // lookup counts as outside the bound rather than inside it.
                 if (Math.Abs(ReturnValue - 32767) < (1.0E-5)) return 0;
-                // Only a distance of zero or below counts as inside: for example 0 or -3.2 returns
-                // 1, while 0.5 returns 0.
-                if (ReturnValue > (1.0E-5)) return 0;
+                // The WithinArea answer 1 means inside; any other answer means outside.
+                if (Math.Abs(ReturnValue - 1) > (1.0E-5)) return 0;
                 return 1;
             }
             catch (Exception ex)

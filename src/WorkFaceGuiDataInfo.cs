@@ -892,7 +892,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 if (!m_GuiIDCollByDimensionType[CBoreDepthData].Contains(GuiID.ToString())) return null;
 
                 List<int> DepthSet = new List<int>();
-                String filter = "BoreID=" + BoreID + " AND GuiID=" + GuiID;
+                String filter = "BoreID=" + BoreID;
                 DataRow[] drDepthTmp = m_DepthGuiDataTable.Select(filter);
                 for (int i = 0; i < drDepthTmp.Length; i++)
                 {

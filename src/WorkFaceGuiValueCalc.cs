@@ -348,8 +348,8 @@ namespace IXVOTEC.MSRP.WFPServer
                         for (int i = 0; i < m_AllValidBoreInfo.Count; i++)
                         {
                             int BoreRID = m_AllValidBoreInfo[i];
-                            // Depth positions are listed per bore for this indicator, so bores
-                            // with no screen data add nothing.
+                            // Depth positions are listed per bore, so bores with no screen
+                            // data add nothing.
                             List<int> AllScreenDepthList = m_CurWorkFaceGuiDataInfo.GetDistinctDepthByBoreID(CurQulGuiInfo.GuiID, BoreRID);
                             foreach (int ScreenDepthRID in AllScreenDepthList)
                             {

@@ -27,6 +27,7 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
             Assert.Equal(4.1, Call("GetCurPosH", Mine.CoalFace, 3), 6);
             Assert.Equal(-302, Call("GetCurPosZ", Mine.CoalFace, 3), 6);
             Assert.Equal(6.1, Call("GetCurPosH", Mine.DugFace, 13), 6);
+            Assert.Equal(-287.9, Call("GetCurPosZ", Mine.DugFace, 13), 6);
 
             // Without bores the face line (200, 0)-(200, 150) is sampled; the grid is flat in its outer 25 m.
             Mine.Execute("DELETE FROM TblPrewarningInfo;");
@@ -48,11 +49,17 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         public void OutburstDangerAreaDistancesAndFlag()
         {
             Mine.Reset();
-            // DF201's face (170, 310) is 30 m from the grade 2 area; the grade 1 area 14 m away does not count.
+            // DF201's face (170, 310) is 30 m from the grade 2 area, its roadway outside every area; the grade 1 area 14 m away does not count.
             Assert.Equal(30, Call("GetDistToOutburstDanagerAreaIn", Mine.DugFace, 13), 6);
-            Assert.Equal(32767, Call("GetDistToOutburstDanagerAreaOut", Mine.DugFace, 13));
-            Assert.Equal(1, Call("IsInOutburstDanagerArea", Mine.DugFace, 13));
-            Assert.Equal(32767, Call("GetDistToOutburstDanagerAreaIn", Mine.CoalFace, 3));
+            Assert.Equal(30, Call("GetDistToOutburstDanagerAreaOut", Mine.DugFace, 13), 6);
+            Assert.Equal(0, Call("IsInOutburstDanagerArea", Mine.DugFace, 13));
+            // DF202's face (330, 310) lies in the layer's last area, 20 m from its edge; its roadway crosses the grade 2 area.
+            Assert.Equal(20, Call("GetDistToOutburstDanagerAreaIn", Mine.Face("DF202", EnumWorkFaceType.Dug), 31), 6);
+            Assert.Equal(32767, Call("GetDistToOutburstDanagerAreaOut", Mine.Face("DF202", EnumWorkFaceType.Dug), 31));
+            Assert.Equal(1, Call("IsInOutburstDanagerArea", Mine.Face("DF202", EnumWorkFaceType.Dug), 31));
+            // CF101's face line (200, 0)-(200, 150) and goaf lie 140 m south of the grade 2 area.
+            Assert.Equal(140, Call("GetDistToOutburstDanagerAreaIn", Mine.CoalFace, 3), 6);
+            Assert.Equal(140, Call("GetDistToOutburstDanagerAreaOut", Mine.CoalFace, 3), 6);
             Assert.Equal(0, Call("IsInOutburstDanagerArea", Mine.CoalFace, 3));
         }
 
@@ -60,14 +67,15 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         public void TectonicBoundDistancesAndFlag()
         {
             Mine.Reset();
-            // DF201's face (170, 310) is 60 m north of the bound's polygon, its roadway outside it.
+            // DF201's face (170, 310) is 60 m north of the first bound, its roadway outside both.
             Assert.Equal(60, Call("GetDistToTetocEffectBoundIn", Mine.DugFace, 13), 6);
-            Assert.Equal(32767, Call("GetDistToTetocEffectBoundOut", Mine.DugFace, 13));
-            Assert.Equal(1, Call("IsInTetocEffectBound", Mine.DugFace, 13));
-            // CF101's face line (200, 0)-(200, 150): its goaf meets the polygon; the nearest vertex is 50 m from its edge.
-            Assert.Equal(0, Call("GetDistToTetocEffectBoundIn", Mine.CoalFace, 3));
-            Assert.Equal(50, AOMapSupport.GetCoalFaceToTetocBoundDist(Mine.Map, SampleMine.CoalFaceCode, SampleMine.CoalSeamCode, 3,
-                EnumSpatialGuiDirect.WithinArea), 6);
+            Assert.Equal(60, Call("GetDistToTetocEffectBoundOut", Mine.DugFace, 13), 6);
+            Assert.Equal(0, Call("IsInTetocEffectBound", Mine.DugFace, 13));
+            // DF202's face (330, 310) lies in the second bound.
+            Assert.Equal(1, Call("IsInTetocEffectBound", Mine.Face("DF202", EnumWorkFaceType.Dug), 31));
+            // CF101's face line (200, 0)-(200, 150): its goaf meets the first bound; the nearest vertex is 50 m from its edge.
+            Assert.Equal(50, Call("GetDistToTetocEffectBoundIn", Mine.CoalFace, 3), 6);
+            Assert.Equal(32767, Call("GetDistToTetocEffectBoundOut", Mine.CoalFace, 3));
             Assert.Equal(0, Call("IsInTetocEffectBound", Mine.CoalFace, 3));
         }
 

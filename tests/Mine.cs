@@ -22,9 +22,10 @@ using Xunit;
 namespace IXVOTEC.MSRP.WFPServer.Tests
 {
     /// <summary>
-    /// The sample mine of the example, plus dug face DF201 (170 m dug along design tunnel 1 at Y = 310, on built
-    /// roadway 3), cross-cut XC301 (60 m along design tunnel 2, 20 m under the seam), a tectonic bound
-    /// (X 150..350, Y 100..250) and a sensor layer.
+    /// The sample mine of the example, plus dug faces DF201 (170 m dug along design tunnel 1 at Y = 310, on built
+    /// roadway 3) and DF202 (330 m along the same tunnel, on built roadway 4), cross-cut XC301 (60 m along design
+    /// tunnel 2, 20 m under the seam), two grade 3 danger areas (X 400..450, Y 0..50, then X 300..360, Y 290..330),
+    /// two tectonic bounds (X 150..350, Y 100..250, then X 300..360, Y 290..330) and a sensor layer.
     /// </summary>
     internal static class Mine
     {
@@ -47,6 +48,7 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         {
             MSRPBaseConfig.Instance.MSRPSdeDBConnString = SampleMine.CreateDatabase(Path.Combine(Path.GetTempPath(), "wfp-test-" + Environment.ProcessId + ".db"));
             Execute("INSERT INTO WFPDugFace VALUES ('DF201', 3, 1); INSERT INTO WFPDugFace VALUES ('XC301', NULL, 2);" +
+                "INSERT INTO WFPDugFace VALUES ('DF202', 4, 1); INSERT INTO WFPDugLog VALUES (31, 'DF202', 330);" +
                 "INSERT INTO WFPDugLog VALUES (11, 'DF201', 80); INSERT INTO WFPDugLog VALUES (12, 'DF201', 40);" +
                 "INSERT INTO WFPDugLog VALUES (13, 'DF201', 50); INSERT INTO WFPDugLog VALUES (21, 'XC301', 60);");
             foreach (string strSql in Sql) Execute(strSql);
@@ -136,11 +138,18 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         private static IMap BuildMap()
         {
             MapClass pMap = (MapClass)SampleMine.BuildMap();
-            ((FeatureClass)((IFeatureLayer)ServerMapEntity.GetLayerByName(pMap,
-                ZipClassName.GetLayerFullName(EnumLayerName.LRoadWay, EnumGeometryType.Polyline))).FeatureClass).AddFeature(SampleMine.Line(0, 310, 170, 310));
+            FeatureClass pRoadWays = (FeatureClass)((IFeatureLayer)ServerMapEntity.GetLayerByName(pMap,
+                ZipClassName.GetLayerFullName(EnumLayerName.LRoadWay, EnumGeometryType.Polyline))).FeatureClass;
+            pRoadWays.AddFeature(SampleMine.Line(0, 310, 170, 310));
+            pRoadWays.AddFeature(SampleMine.Line(0, 310, 330, 310));
+            FeatureClass pDangerAreas = (FeatureClass)((IFeatureLayer)ServerMapEntity.GetLayerByName(pMap,
+                SampleMine.SeamLayerName(EnumLayerName.LOutbTunnelDngArea, EnumGeometryType.Polygon))).FeatureClass;
+            pDangerAreas.AddFeature(SampleMine.Box(400, 0, 450, 50), 3);
+            pDangerAreas.AddFeature(SampleMine.Box(300, 290, 360, 330), 3);
 
             FeatureClass pTectonicBounds = new FeatureClass(("EffectType", typeof(int)));
             pTectonicBounds.AddFeature(SampleMine.Box(150, 100, 350, 250), 0);
+            pTectonicBounds.AddFeature(SampleMine.Box(300, 290, 360, 330), 0);
             SampleMine.AddLayer(pMap, SampleMine.SeamLayerName(EnumLayerName.LOffsetAreaBondary, EnumGeometryType.Polygon), pTectonicBounds);
 
             FeatureClass pDesignTunnels = new FeatureClass();

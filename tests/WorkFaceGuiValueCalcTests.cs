@@ -75,6 +75,22 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         }
 
         [Fact]
+        public void ComputedDepthIndicatorsTakeTheDepthsEnteredAtEachBore()
+        {
+            string strDepthRow = "INSERT INTO TblBoreDepthGuiData (GeneralRID, BoreID, Depth, GuiID, OperationLogID, GuiSrcValue, UseState) VALUES (4, {0}, {1}, 26, 3, {2}, 0);";
+            Mine.Reset(Mine.Gui("GuiID, GuiEnName, GuiDimensionType, GuiProcessType", "26, 'SD', 2, 1"),
+                Mine.Gui("GuiID, GuiEnName, GuiDimensionType, GuiProcessType, CalcExpression, CalcExpressionPararmGuis", "27, 'SDK', 2, 2, 'SD*1.5', 'SD'"),
+                Mine.Gui("GuiID, GuiEnName, GuiDimensionType, GuiProcessType, OuterRefType, OuterRefFieldOrGui", "28, 'QD', 2, 4, 2, 'Q'"),
+                string.Format(strDepthRow, 31, 2, 2.0) + string.Format(strDepthRow, 31, 4, 3.0) + string.Format(strDepthRow, 32, 6, 5.0));
+
+            Mine.Calc(Mine.CoalFace, SampleMine.NewestWorkLogID);
+
+            Assert.Equal(new[] { new object[] { 27, 31, 2, 3.0 }, new object[] { 27, 31, 4, 4.5 }, new object[] { 27, 32, 6, 7.5 },
+                new object[] { 28, 31, 2, 3.1 }, new object[] { 28, 31, 4, 3.1 }, new object[] { 28, 32, 6, 3.6 } },
+                Mine.Query("SELECT GuiID, BoreID, Depth, GuiDestValue FROM TblBoreDepthGuiData WHERE GuiID>26 ORDER BY GuiID, BoreID, Depth"));
+        }
+
+        [Fact]
         public void UpdateAllGuiDataUseStateMarksTheRowsOfTheRunWithItsStep()
         {
             Mine.Reset();
