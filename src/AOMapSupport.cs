@@ -547,8 +547,7 @@ namespace IXVOTEC.MSRP.WFPServer
             {
                 SubSystemManager.EventLoggerFactory.GetLoggerFactory().FirstEventLogger.LogEvent(ex);
 
-                // Failure returns 0 here, unlike the sentinel used elsewhere.
-                return 0;
+                return System.Int16.MaxValue;
             }
         }
 
@@ -932,11 +931,9 @@ namespace IXVOTEC.MSRP.WFPServer
                                     m = j;
                                     n = i;
                                 }
-                                else { n = 0; }
 
                             }
                         }
-                        else { retPoint = null; n = 0; };
                     }
                 }
                 // Fine scan: 1-degree inclination steps over 10 degrees starting 5 degrees below
@@ -972,11 +969,8 @@ namespace IXVOTEC.MSRP.WFPServer
                                 retPoint = pHitPnt;
 
                                 m = j;
-                                n = i;
                             }
-                            else { n = 0; }
                         }
-                        else { retPoint = null; n = 0; };
                     }
                 } 
                 #endregion

@@ -138,16 +138,16 @@ namespace IXVOTEC.MSRP.WFPServer
                 {
                     SensorUpdateLogInfo LogInfo = ConvertToSensorUpdateLogInfo(KJASensorInfo);
                     // A repeated upper-case code, or a null result from a failed conversion,
-                    // throws here. The caller then gets only the entries added before it.
+                    // throws here.
                     LogInfoList.Add(LogInfo.Code.ToUpper(), LogInfo);
                 }
                 return LogInfoList;
             }
             catch (Exception ex)
             {
-                // A partial list is returned, not null, so callers cannot tell a failed conversion
-                // from a short one.
-                return LogInfoList;
+                // Null, not the partial list, so that the sensors not yet converted are not
+                // taken for deleted ones.
+                return null;
             }
         }
 

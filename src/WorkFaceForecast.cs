@@ -226,6 +226,7 @@ namespace IXVOTEC.MSRP.WFPServer
                             {
                                 if (LastGuiDestValue < myGuiDestValue)
                                     IsIncream = false;
+                                LastGuiDestValue = myGuiDestValue;
                             }
                             else 
                             {
@@ -353,6 +354,7 @@ namespace IXVOTEC.MSRP.WFPServer
                             {
                                 if (LastGuiDestValue < myGuiDestValue)
                                     IsIncream = false;
+                                LastGuiDestValue = myGuiDestValue;
                             }
                             else
                             {

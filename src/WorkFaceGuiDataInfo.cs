@@ -350,9 +350,9 @@ namespace IXVOTEC.MSRP.WFPServer
 
                     foreach (DataRow drTmp in m_WorkFaceGuiDataTable.Rows)
                     {
-                        // Only loaded rows whose GuiDestValue was changed through
-                        // UpdateGuiDestValue are written. AcceptChanges is never called, so the
-                        // same rows are written again on every later SaveToDB call.
+                        // Only rows with a database ID whose GuiDestValue was changed through
+                        // UpdateGuiDestValue are written. They are not accepted, so the same rows
+                        // are written again on every later SaveToDB call.
                         if ((drTmp.RowState == DataRowState.Modified) && (((int)drTmp["FaceDataID"]) != -1))
                         {
                             // A NaN result is stored as 0, because the value is spliced into the
@@ -397,11 +397,11 @@ namespace IXVOTEC.MSRP.WFPServer
                             strSqlText = "INSERT INTO " + strWFPGuilData + "(GeneralRID,FaceID,GuiID,OperationLogID,GuiDate,GuiSrcValue,GuiDestValue,UseState,GaugerName,OperatorID,RcdTime,Remark) VALUES(" +
                                     m_NewestGeneralRID + ",@FaceID," + drTmp["GuiID"].ToString() + "," + m_NewestWorkLogID + ",GETDATE()," +
                                     strGuiSrcValue + "," + strGuiDestValue + ",0,@GaugerName,@OperatorID,GETDATE(),'自动计算') ";
-                            // The batch inserts a row and then returns the largest FaceDataID in
-                            // the whole table, and that value is written back into the row. Once
-                            // the row holds a real ID it no longer equals -1, so a second SaveToDB
-                            // call does not insert it again, even though its RowState stays Added.
-                            strSqlText = strSqlText + " SELECT MAX(FaceDataID) FROM " + strWFPGuilData;
+                            // The batch inserts a row and then returns the FaceDataID this insert
+                            // made, and that value is written back into the row, which becomes
+                            // Unchanged: a second SaveToDB call does not insert it again, and a
+                            // later UpdateGuiDestValue makes it Modified, so it is updated.
+                            strSqlText = strSqlText + " SELECT SCOPE_IDENTITY()";
                             mySqlCmd.CommandText = strSqlText;
                             mySqlCmd.Parameters.Clear();
                             mySqlCmd.Parameters.AddWithValue("@FaceID", m_CurWorkFaceInfo.WorkFaceCode ?? String.Empty);
@@ -411,6 +411,7 @@ namespace IXVOTEC.MSRP.WFPServer
                             if ((result != null) && (result.ToString() != ""))
                             {
                                 drTmp["FaceDataID"] = result;
+                                drTmp.AcceptChanges();
                             }
                         }
                         else
@@ -429,7 +430,7 @@ namespace IXVOTEC.MSRP.WFPServer
                             strSqlText = "INSERT INTO " + strBoreGuiData + "(GeneralRID,BoreID,OperationLogID,GuiID,GuiDate,GuiSrcValue,GuiDestValue,UseState,GaugerName,OperatorID,RcdTime,Remark) VALUES(" +
                                     m_NewestGeneralRID + "," + drTmp["BoreID"].ToString() + "," + m_NewestWorkLogID + "," + drTmp["GuiID"].ToString() + ",GETDATE()," +
                                      strGuiSrcValue + "," + strGuiDestValue + ",0,@GaugerName,@OperatorID,GETDATE(),'自动计算') ";
-                            strSqlText = strSqlText + " SELECT MAX(BoreDataID) FROM " + strBoreGuiData;
+                            strSqlText = strSqlText + " SELECT SCOPE_IDENTITY()";
                             mySqlCmd.CommandText = strSqlText;
                             mySqlCmd.Parameters.Clear();
                             mySqlCmd.Parameters.AddWithValue("@GaugerName", drTmp["GaugerName"].ToString());
@@ -438,6 +439,7 @@ namespace IXVOTEC.MSRP.WFPServer
                             if ((result != null) && (result.ToString() != ""))
                             {
                                 drTmp["BoreDataID"] = result;
+                                drTmp.AcceptChanges();
                             }
                         }
                         else
@@ -455,7 +457,7 @@ namespace IXVOTEC.MSRP.WFPServer
                                 	    m_NewestGeneralRID + "," + drTmp["BoreID"].ToString() + "," + drTmp["Depth"].ToString() + "," + drTmp["GuiID"].ToString() +
                                          "," + m_NewestWorkLogID + ",GETDATE()," + strGuiSrcValue + "," + strGuiDestValue + ",0," + 
                                           "@GaugerName,@OperatorID,GETDATE(),'自动计算')";
-                            strSqlText = strSqlText + " SELECT MAX(DepthDataID) FROM " + strBoreDepthGuiData;
+                            strSqlText = strSqlText + " SELECT SCOPE_IDENTITY()";
                             mySqlCmd.CommandText = strSqlText;
                             mySqlCmd.Parameters.Clear();
                             mySqlCmd.Parameters.AddWithValue("@GaugerName", drTmp["GaugerName"].ToString());
@@ -464,6 +466,7 @@ namespace IXVOTEC.MSRP.WFPServer
                             if ((result != null) && (result.ToString() != ""))
                             {
                                 drTmp["DepthDataID"] = result;
+                                drTmp.AcceptChanges();
                             }
                         }
                         else
@@ -837,9 +840,8 @@ namespace IXVOTEC.MSRP.WFPServer
                 // Only aggregate names listed in CAllowConvergeFunc are accepted, compared in
                 // upper case. Any other name returns 0 before it reaches Compute.
                 if (!MetadataLib.WFPDataType.CAllowConvergeFunc.ContainsKey(ConvertFuncName.ToUpper())) return 0;
-                // This is a substring test on the comma list, not a test on whole IDs. With
-                // "5,12", the ID 1 also passes.
-                if (!m_GuiIDCollByDimensionType[CBoreData].Contains(GuiID.ToString())) return 0;
+                // A test on whole IDs of the comma list: with "5,12", the ID 1 does not pass.
+                if (!("," + m_GuiIDCollByDimensionType[CBoreData] + ",").Contains("," + GuiID + ",")) return 0;
                 String filter = "GuiID=" + GuiID;
                 String expr = ConvertFuncName + "(GuiDestValue)";
                 // Compute applies the named aggregate to GuiDestValue over the rows that match
@@ -864,7 +866,7 @@ namespace IXVOTEC.MSRP.WFPServer
             try
             {
                 if (!MetadataLib.WFPDataType.CAllowConvergeFunc.ContainsKey(ConvertFuncName.ToUpper())) return 0;
-                if (!m_GuiIDCollByDimensionType[CBoreDepthData].Contains(GuiID.ToString())) return 0;
+                if (!("," + m_GuiIDCollByDimensionType[CBoreDepthData] + ",").Contains("," + GuiID + ",")) return 0;
                 String filter = "GuiID=" + GuiID + " AND BoreID=" + BoreID;
                 String expr = ConvertFuncName + "(GuiDestValue)";
                 // This aggregates across all depths of one bore for the given depth-dimension
@@ -889,7 +891,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 // Null means the bore is not valid or the indicator is not a depth indicator. An
                 // empty list means there are no rows, or an error occurred.
                 if (!m_AllValidBoreInfo.Contains(BoreID)) return null;
-                if (!m_GuiIDCollByDimensionType[CBoreDepthData].Contains(GuiID.ToString())) return null;
+                if (!("," + m_GuiIDCollByDimensionType[CBoreDepthData] + ",").Contains("," + GuiID + ",")) return null;
 
                 List<int> DepthSet = new List<int>();
                 String filter = "BoreID=" + BoreID;
@@ -921,9 +923,9 @@ namespace IXVOTEC.MSRP.WFPServer
             try
             {
                 String FilterGuiID = m_GuiIDCollByDimensionType[CWorkFaceData];
-                // Only indicators in the face dimension are accepted, using the same substring
-                // test on the comma list.
-                if (!FilterGuiID.Contains(GuiID.ToString())) return false;
+                // Only indicators in the face dimension are accepted, using the same test on
+                // whole IDs of the comma list.
+                if (!("," + FilterGuiID + ",").Contains("," + GuiID + ",")) return false;
                 // A value is added only when the current source value is within 1e-05 of 0. A
                 // missing row also reads as 0, so a new row is added in that case too. An existing
                 // row with a non-zero value blocks the add.
@@ -961,7 +963,7 @@ namespace IXVOTEC.MSRP.WFPServer
             {
                 // The bore must be in the valid bore list given to the constructor.
                 if (!m_AllValidBoreInfo.Contains(BoreID)) return false;
-                if (!m_GuiIDCollByDimensionType[CBoreData].Contains(GuiID.ToString())) return false;
+                if (!("," + m_GuiIDCollByDimensionType[CBoreData] + ",").Contains("," + GuiID + ",")) return false;
                 if (Math.Abs(GetGuiSourceValue(BoreID, GuiID) - 0) > 1e-05) return false;
                 Object[] ObjTmp = new Object[8];
                 ObjTmp[0] = -1;//临时值
@@ -992,7 +994,7 @@ namespace IXVOTEC.MSRP.WFPServer
             try
             {
                 if (!m_AllValidBoreInfo.Contains(BoreID)) return false;
-                if (!m_GuiIDCollByDimensionType[CBoreDepthData].Contains(GuiID.ToString())) return false;
+                if (!("," + m_GuiIDCollByDimensionType[CBoreDepthData] + ",").Contains("," + GuiID + ",")) return false;
                 if (Math.Abs(GetGuiSourceValue(BoreID, GuiID,Depth)-0)>1e-05) return false;
                 Object[] ObjTmp = new Object[9];
                 ObjTmp[0] = -1;//临时值

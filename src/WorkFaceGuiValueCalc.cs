@@ -644,7 +644,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 SortedList<int, EnumKJDynamicGui> AllKJDynamicGuiIDDict = WFPDynamicGuiProcess.GetAllKJDynamicGuiID();
                 // For indicators in the dynamic set, 32767 is a no-data value and is stored as 0.
                 // For any other indicator, 32767 is stored as it is.
-                if (AllKJDynamicGuiIDDict.ContainsKey(CurGuiInfo.GuiID) && (Convert.ToInt16(result) == 32767))
+                if (AllKJDynamicGuiIDDict.ContainsKey(CurGuiInfo.GuiID) && (Convert.ToDouble(result) == 32767))
                     result = (float)0;
                 
                 m_CurWorkFaceGuiDataInfo.AddNewGuiValue(CurGuiInfo.GuiID, Convert.ToDouble(result));

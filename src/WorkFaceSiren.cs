@@ -191,11 +191,10 @@ namespace IXVOTEC.MSRP.WFPServer
                                         break;
                                     }
                                 }
-                                // An empty history leaves e1 at 临界 because the loop never runs, so
-                                // the count test is what stops a face with no past cycles from
-                                // warning. Any count above zero is accepted here, even though up
-                                // to three cycles are fetched.
-                                if (hisDestValue.Count > 0 && e1 == EnumSirenSynGrade.临界)
+                                // A short history leaves e1 at 临界 for lack of a value under 90%,
+                                // so the count test is what stops a face with fewer than three past
+                                // cycles from warning, as the borehole check does.
+                                if (hisDestValue.Count == 3 && e1 == EnumSirenSynGrade.临界)
                                 {
                                     if (workFaceSynGrade == EnumSirenSynGrade.正常)
                                         workFaceSynGrade = EnumSirenSynGrade.临界;
@@ -205,8 +204,8 @@ namespace IXVOTEC.MSRP.WFPServer
                             }
 
                             // This last-cycle check runs even when the three-cycle check above
-                            // already set 临界. It replaces the detail record and adds a second
-                            // message, but it never raises the face grade.
+                            // already set 临界. It replaces the detail record, adds a second
+                            // message and raises the face grade from 正常, as that check does.
                             if (guiResultDetailInfo.SirenSynGrade != EnumSirenSynGrade.字典超限)
                             {
                                 SortedList<int, double> hisDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, curGuiInfo.GuiID, 1);
@@ -231,8 +230,6 @@ namespace IXVOTEC.MSRP.WFPServer
                                     if (criticalDestValue > 1e-05)
                                     {
                                         bool b1 = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, tempDict);
-                                        // Only the detail record and the message change here.
-                                        // workFaceSynGrade keeps whatever grade it had.
                                         if (b1)
                                             e1 = EnumSirenSynGrade.临界;
                                         else e1 = EnumSirenSynGrade.正常;
@@ -240,6 +237,8 @@ namespace IXVOTEC.MSRP.WFPServer
                                         //上一循环超标.
                                         if (e1 == EnumSirenSynGrade.临界)
                                         {
+                                            if (workFaceSynGrade == EnumSirenSynGrade.正常)
+                                                workFaceSynGrade = EnumSirenSynGrade.临界;
                                             guiResultDetailInfo = new WFPResultDetailInfo(guiID, sourceValue, destValue, EnumSirenSynGrade.临界);
                                             precuationMessage += "\"" + curGuiInfo.GuiChName + "\"指标值上个预测循环超标,";
                                         }
@@ -273,22 +272,22 @@ namespace IXVOTEC.MSRP.WFPServer
                                 guiResultDetailInfo = new WFPResultDetailInfo(guiID, sourceValue, destValue, EnumSirenSynGrade.临界);
                             }
                             // guiResultDetailInfo is null when the value is neither 1 nor 2, and
-                            // it is added anyway.
-                            detailResultInfoList.Add(guiResultDetailInfo);
+                            // then nothing is added.
+                            if (guiResultDetailInfo != null) detailResultInfoList.Add(guiResultDetailInfo);
                         }
                         else if (curGuiInfo.GuiEffectType == EnumGuiEffectType.初始煤岩温差 || curGuiInfo.GuiEffectType == EnumGuiEffectType.开采范围受断层带影响)
                         {
                             // Either value 1 or 2 raises the face grade to 字典超限 but stores the
                             // detail as 临界, so the face grade and the detail grade differ here.
-                            // With any other value the detail stays null and null is still added
-                            // to the list.
+                            // With any other value the detail stays null and nothing is added to
+                            // the list.
                             if (Convert.ToInt32(destValue) == 2 || Convert.ToInt32(destValue) == 1)
                             {
                                 if (workFaceSynGrade == EnumSirenSynGrade.正常)
                                     workFaceSynGrade = EnumSirenSynGrade.字典超限;
                                 guiResultDetailInfo = new WFPResultDetailInfo(guiID, sourceValue, destValue, EnumSirenSynGrade.临界);
                             }
-                            detailResultInfoList.Add(guiResultDetailInfo);
+                            if (guiResultDetailInfo != null) detailResultInfoList.Add(guiResultDetailInfo);
                         }
                         else if (curGuiInfo.GuiEffectType == EnumGuiEffectType.软分层厚度)
                         {
@@ -410,19 +409,19 @@ namespace IXVOTEC.MSRP.WFPServer
                                     workFaceSynGrade = EnumSirenSynGrade.临界;
                                 guiResultDetailInfo = new WFPResultDetailInfo(guiID, boreID, sourceValue, destValue, EnumSirenSynGrade.临界);
                             }
-                            detailResultInfoList.Add(guiResultDetailInfo);
+                            if (guiResultDetailInfo != null) detailResultInfoList.Add(guiResultDetailInfo);
                         }
                         else if (curGuiInfo.GuiEffectType == EnumGuiEffectType.初始煤岩温差 || curGuiInfo.GuiEffectType == EnumGuiEffectType.开采范围受断层带影响)
                         {
                             // The temperature-difference and fault-zone rules match the face rows:
-                            // face grade 字典超限, detail 临界, and a null detail for other values.
+                            // face grade 字典超限, detail 临界, and no detail for other values.
                             if (Convert.ToInt32(destValue) == 2 || Convert.ToInt32(destValue) == 1)
                             {
                                 if (workFaceSynGrade == EnumSirenSynGrade.正常)
                                     workFaceSynGrade = EnumSirenSynGrade.字典超限;
                                 guiResultDetailInfo = new WFPResultDetailInfo(guiID, boreID, sourceValue, destValue, EnumSirenSynGrade.临界);
                             }
-                            detailResultInfoList.Add(guiResultDetailInfo);
+                            if (guiResultDetailInfo != null) detailResultInfoList.Add(guiResultDetailInfo);
                         }
                     }
                     #region 处理钻孔动态要素
@@ -595,7 +594,7 @@ namespace IXVOTEC.MSRP.WFPServer
                                     workFaceSynGrade = EnumSirenSynGrade.临界;
                                 guiResultDetailInfo = new WFPResultDetailInfo(guiID, boreID, depth, sourceValue, destValue, EnumSirenSynGrade.临界);
                             }
-                            detailResultInfoList.Add(guiResultDetailInfo);
+                            if (guiResultDetailInfo != null) detailResultInfoList.Add(guiResultDetailInfo);
                         }
                         else if (curGuiInfo.GuiEffectType == EnumGuiEffectType.开采范围受断层带影响)
                         {
@@ -605,7 +604,7 @@ namespace IXVOTEC.MSRP.WFPServer
                                     workFaceSynGrade = EnumSirenSynGrade.字典超限;
                                 guiResultDetailInfo = new WFPResultDetailInfo(guiID, boreID, depth, sourceValue, destValue, EnumSirenSynGrade.临界);
                             }
-                            detailResultInfoList.Add(guiResultDetailInfo);
+                            if (guiResultDetailInfo != null) detailResultInfoList.Add(guiResultDetailInfo);
                         }
                     }
                     #region 处理钻孔深度动态要素

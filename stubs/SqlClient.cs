@@ -1,7 +1,7 @@
 // Replacement for SQL Server and its client, System.Data.SqlClient, over SQLite (Microsoft.Data.Sqlite).
 // Only the members the library calls. It answers the library's SQL, which stays as written, as SQL Server does:
-// SELECT TOP n, GETDATE(), an INSERT ... VALUES(...) batch followed by a SELECT with no ";", INT read back as
-// Int32 and FLOAT as Double. The connection string is SQLite's ("Data Source=<database file>").
+// SELECT TOP n, GETDATE(), SCOPE_IDENTITY(), an INSERT ... VALUES(...) batch followed by a SELECT with no ";",
+// INT read back as Int32 and FLOAT as Double. The connection string is SQLite's ("Data Source=<database file>").
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -70,9 +70,10 @@ namespace System.Data.SqlClient
             return cmd;
         }
 
-        /// <summary>The two T-SQL forms SQLite writes otherwise: a statement after VALUES(...) with no ";", and TOP n.</summary>
+        /// <summary>The T-SQL forms SQLite writes otherwise: a statement after VALUES(...) with no ";", SCOPE_IDENTITY(), and TOP n.</summary>
         internal static string Translate(string sql)
         {
+            sql = Regex.Replace(sql, @"\bSCOPE_IDENTITY\(\)", "last_insert_rowid()", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"(\bVALUES\s*\(.*\))\s+(?=SELECT\b)", "$1; ", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             Match top = Regex.Match(sql, @"^\s*SELECT\s+TOP\s+(\d+)\s", RegexOptions.IgnoreCase);
             if (top.Success) sql = "SELECT " + sql.Substring(top.Length) + " LIMIT " + top.Groups[1].Value;

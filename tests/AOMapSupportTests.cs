@@ -75,7 +75,7 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         }
 
         [Fact]
-        public void GetPointToSurfaceDistFindsTheSurfaceNoFartherThanAlongTheGivenVector()
+        public void GetPointToSurfaceDistFindsTheNearestPointOfTheSurface()
         {
             IRasterSurface pSurface = new RasterSurfaceClass();
             pSurface.PutRaster(SeamFloor.Raster, 0);
@@ -86,9 +86,9 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
             IPoint pNearest;
             Assert.True(AOMapSupport.GetPointToSurfaceDist((ISurface)pSurface, pFrom, pUp, SampleMine.Line(0, 0, 10, 0), out pNearest));
 
-            // The floor is 25 m straight up, 24.96 m at the nearest.
+            // The floor is 25 m straight up, 24.964 m at the nearest: the fine scan keeps the best hit of the coarse one.
             Assert.Equal(SampleMine.SeamZ(pNearest.X, pNearest.Y), pNearest.Z, 2);
-            Assert.InRange(AOMapSupport.GetTwoDistance(pFrom, pNearest), 24.96, 25.0);
+            Assert.Equal(25 / Math.Sqrt(1 + 0.05 * 0.05 + 0.02 * 0.02), AOMapSupport.GetTwoDistance(pFrom, pNearest), 3);
         }
 
         [Fact]

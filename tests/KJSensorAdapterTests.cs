@@ -47,6 +47,23 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         }
 
         [Fact]
+        public void ASensorThatFailsToConvertLeavesNoListSoNoMapSensorIsTakenForDeleted()
+        {
+            Mine.Reset();
+            KJASensorSettingInfo pBad = Setting("T201", "201掘进头");
+            pBad.SensorTypeCode = "甲烷";
+            KJSensorAdapter.AllSensorInfoList = KJSensorAdapter.ConvertToSensorUpdateLogInfo(new SortedList<string, KJASensorSettingInfo>
+            {
+                { "1", Setting("T101", "101回风") }, { "2", pBad }
+            });
+            KJSensorAdapter.IsReceiveKJUpdate = true;
+
+            Assert.Null(KJSensorAdapter.AllSensorInfoList);
+            Assert.False(KJSensorAdapter.CheckSensorUpdate(Mine.Map));
+            Assert.Empty(Mine.Query("SELECT Code FROM SensorUpdateLog"));
+        }
+
+        [Fact]
         public void CheckSensorUpdateLogsTheMapsSensorsThatDifferFromTheMonitoringSystems()
         {
             Mine.Reset();

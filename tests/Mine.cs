@@ -60,7 +60,7 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
             foreach (Dictionary<string, double> Values in new[] { DestineFuncInterface.WaveCrestValueDict, DestineFuncInterface.WaveWidthValueDict,
                 DestineFuncInterface.KVValueDict, DestineFuncInterface.V30ValueDict, DestineFuncInterface.V60ValueDict }) Values.Clear();
             DestineFuncInterface.m_FirstAdminInfo = new UserBaseInfo();
-            KJSensorAdapter.AllSensorInfoList.Clear();
+            KJSensorAdapter.AllSensorInfoList = new SortedList<string, SensorUpdateLogInfo>();
             KJSensorAdapter.IsReceiveKJUpdate = false;
         }
 

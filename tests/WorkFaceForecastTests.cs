@@ -35,11 +35,12 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         // raw data: the sample's SMAX (limit 6) over 80% of it, not over 90%, and not rising, three runs running
         [InlineData("CF101", 3, "UPDATE enumWFPPreDetTableRO SET GuiDestValue=5.3-PreMasterID*0.1 WHERE GuiID=3;", "", EnumForecastSynGrade.Yellow,
             "最大钻屑量值虽未超过其临界值，但其连续3个预测循环均超过其临界值的80.00％，煤炮声小，根据上述状况")]
-        // time: T (limit 10) over 90%, or over 80% and not rising, three runs running
+        // time: T (limit 10) over 90%, or over 80% and not rising from one run to the next, three runs running
         [InlineData("DF201", 13, CTimeGui, "9.5 9.6 9.7", EnumForecastSynGrade.Red,
             "钻孔瓦斯衰减值虽未超过其临界值，但其连续3个预测循环均超过其临界值的90.00％" + CRedPostfix)]
         [InlineData("DF201", 13, CTimeGui, "8.5 8.2 8.1", EnumForecastSynGrade.Yellow,
             "钻孔瓦斯衰减值虽未超过其临界值，但其连续3个预测循环均超过其临界值的80.00％" + COrangePostfix)]
+        [InlineData("DF201", 13, CTimeGui, "8.5 8.1 8.3", EnumForecastSynGrade.Green, "")]
         // spatial: DF201 is 15 m from the outburst danger area after log 14 (red under 20 m), 30 m after log 13 (orange 20..50 m)
         [InlineData("DF201", 14, CDistanceGui + "INSERT INTO WFPDugLog VALUES (14, 'DF201', 15);", "", EnumForecastSynGrade.Red,
             "\"距突出危险区\"为15.00米" + CRedPostfix)]

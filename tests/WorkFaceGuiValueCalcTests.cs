@@ -63,6 +63,20 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         }
 
         [Fact]
+        public void ADynamicIndicatorKeepsItsValueAndStoresNoValueAsZero()
+        {
+            Mine.Reset(Mine.Gui("GuiID, GuiEnName, GuiProcessType, DestineFuncName", "23, 'V30', 3, 'GetWorkFaceV30Value'"),
+                Mine.Gui("GuiID, GuiEnName, GuiProcessType, DestineFuncName", "24, 'V60', 3, 'GetWorkFaceV60Value'"));
+            DestineFuncInterface.V30ValueDict[SampleMine.CoalFaceCode] = 40000;
+
+            Mine.Calc(Mine.CoalFace, SampleMine.NewestWorkLogID);
+
+            Dictionary<int, double> Values = FaceValues();
+            Assert.Equal(40000, Values[23]);
+            Assert.Equal(0, Values[24]);
+        }
+
+        [Fact]
         public void AnOuterReferenceToAFaceIndicatorFillsEveryBore()
         {
             Mine.Reset(Mine.Gui("GuiID, GuiEnName, GuiChName, GuiDimensionType, GuiProcessType, OuterRefType, OuterRefFieldOrGui",

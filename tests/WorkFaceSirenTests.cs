@@ -43,13 +43,23 @@ namespace IXVOTEC.MSRP.WFPServer.Tests
         }
 
         [Fact]
-        public void OnlyTheLastRunAboveNinetyPercentMarksTheValueButNotTheFace()
+        public void OnlyTheLastRunAboveNinetyPercentMarksTheValueAndTheFace()
         {
             WFSirenResultInfo pResult = DoSiren("UPDATE enumWFPPreDetTableRO SET GuiDestValue=5.0 WHERE GuiID=3 AND PreMasterID<3;");
 
-            Assert.Equal(EnumSirenSynGrade.正常, pResult.SynGrade);
+            Assert.Equal(EnumSirenSynGrade.临界, pResult.SynGrade);
             Assert.Equal(EnumSirenSynGrade.临界, DetailGrade(pResult, 3));
             Assert.Equal("\"最大钻屑量\"指标值上个预测循环超标", pResult.ResultDescription);
+        }
+
+        [Fact]
+        public void AGeologicalZoneIndicatorOutsideEveryZoneGivesNoDetail()
+        {
+            // 喷孔 (entered 无, 0) taken as a geological zone indicator (effect 5) that warns directly.
+            WFSirenResultInfo pResult = DoSiren("UPDATE WFPGuiCatalog SET GuiEffectType=5, IsDirectPrewarning=1 WHERE GuiID=8;");
+
+            Assert.Equal(EnumSirenSynGrade.临界, pResult.SynGrade);
+            Assert.DoesNotContain(pResult.ResultDetailInfo, d => d.GuiID == 8);
         }
 
         [Fact]
