@@ -353,7 +353,7 @@ namespace IXVOTEC.MSRP.WFPServer
                         // Only rows with a database ID whose GuiDestValue was changed through
                         // UpdateGuiDestValue are written. They are not accepted, so the same rows
                         // are written again on every later SaveToDB call.
-                        if ((drTmp.RowState == DataRowState.Modified) && (((int)drTmp["FaceDataID"]) != -1))
+                        if ((drTmp.RowState == DataRowState.Modified) && (((int)drTmp["FaceDataID"]) != CNewGuiDataID))
                         {
                             // A NaN result is stored as 0, because the value is spliced into the
                             // SQL text as literal text.
@@ -365,7 +365,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     }
                     foreach (DataRow drTmp in m_BoreGuiDataTable.Rows)
                     {
-                        if ((drTmp.RowState == DataRowState.Modified) && (((int)drTmp["BoreDataID"]) != -1))
+                        if ((drTmp.RowState == DataRowState.Modified) && (((int)drTmp["BoreDataID"]) != CNewGuiDataID))
                         {
                             String strGuiDestValue = drTmp["GuiDestValue"].ToString() == System.Double.NaN.ToString() ? 0.ToString() : drTmp["GuiDestValue"].ToString();
                             strSqlText = "UPDATE " + strBoreGuiData + " SET GuiDestValue=" + strGuiDestValue + " WHERE BoreDataID=" + drTmp["BoreDataID"].ToString();
@@ -375,7 +375,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     }
                     foreach (DataRow drTmp in m_DepthGuiDataTable.Rows)
                     {
-                        if ((drTmp.RowState == DataRowState.Modified) && (((int)drTmp["DepthDataID"]) != -1))
+                        if ((drTmp.RowState == DataRowState.Modified) && (((int)drTmp["DepthDataID"]) != CNewGuiDataID))
                         {
                             String strGuiDestValue = drTmp["GuiDestValue"].ToString() == System.Double.NaN.ToString() ? 0.ToString() : drTmp["GuiDestValue"].ToString();
                             strSqlText = "UPDATE " + strBoreDepthGuiData + " SET GuiDestValue=" + strGuiDestValue + " WHERE DepthDataID=" + drTmp["DepthDataID"].ToString();
@@ -390,7 +390,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     // false is returned.
                     foreach (DataRow drTmp in m_WorkFaceGuiDataTable.Rows)
                     {
-                        if ((drTmp.RowState == DataRowState.Added) && (((int)drTmp["FaceDataID"]) == -1))
+                        if ((drTmp.RowState == DataRowState.Added) && (((int)drTmp["FaceDataID"]) == CNewGuiDataID))
                         {
                             String strGuiSrcValue = (drTmp["GuiSrcValue"].ToString() == System.Double.NaN.ToString()) ? 0.ToString() : drTmp["GuiSrcValue"].ToString();
                             String strGuiDestValue = (drTmp["GuiDestValue"].ToString() == System.Double.NaN.ToString()) ? 0.ToString() : drTmp["GuiDestValue"].ToString();
@@ -421,7 +421,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     }
                     foreach (DataRow drTmp in m_BoreGuiDataTable.Rows)
                     {
-                        if ((drTmp.RowState == DataRowState.Added) && (((int)drTmp["BoreDataID"]) == -1))
+                        if ((drTmp.RowState == DataRowState.Added) && (((int)drTmp["BoreDataID"]) == CNewGuiDataID))
                         {
                             String strGuiSrcValue = (drTmp["GuiSrcValue"].ToString() == System.Double.NaN.ToString()) ? 0.ToString() : drTmp["GuiSrcValue"].ToString();
                             String strGuiDestValue = (drTmp["GuiDestValue"].ToString() == System.Double.NaN.ToString()) ? 0.ToString() : drTmp["GuiDestValue"].ToString();
@@ -449,7 +449,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     }
                     foreach (DataRow drTmp in m_DepthGuiDataTable.Rows)
                     {
-                        if ((drTmp.RowState == DataRowState.Added) && (((int)drTmp["DepthDataID"]) == -1))
+                        if ((drTmp.RowState == DataRowState.Added) && (((int)drTmp["DepthDataID"]) == CNewGuiDataID))
                         {
                             String strGuiSrcValue = (drTmp["GuiSrcValue"].ToString() == System.Double.NaN.ToString()) ? 0.ToString() : drTmp["GuiSrcValue"].ToString();
                             String strGuiDestValue = (drTmp["GuiDestValue"].ToString() == System.Double.NaN.ToString()) ? 0.ToString() : drTmp["GuiDestValue"].ToString();
@@ -931,7 +931,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 // row with a non-zero value blocks the add.
                 if (Math.Abs(GetGuiSourceValue(GuiID)-0)>1e-05) return false;
                 Object[] ObjTmp = new Object[7];
-                ObjTmp[0] = -1;//临时值
+                ObjTmp[0] = CNewGuiDataID;//临时值
                 ObjTmp[1] = GuiID;
                 ObjTmp[2] = DestValue;
                 // The source value is set to the calculated value, so later GetGuiSourceValue
@@ -945,7 +945,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 // pair SaveToDB looks for when it inserts. The seven values must follow the column
                 // order of the face SELECT in LoadGuiSourceValue. If that method has not filled
                 // the table yet, it has no columns and this call throws and returns false.
-                DataRow dr = m_WorkFaceGuiDataTable.Rows.Add(ObjTmp);
+                m_WorkFaceGuiDataTable.Rows.Add(ObjTmp);
                 return true;
             }
             catch (Exception ex)
@@ -966,7 +966,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 if (!("," + m_GuiIDCollByDimensionType[CBoreData] + ",").Contains("," + GuiID + ",")) return false;
                 if (Math.Abs(GetGuiSourceValue(BoreID, GuiID) - 0) > 1e-05) return false;
                 Object[] ObjTmp = new Object[8];
-                ObjTmp[0] = -1;//临时值
+                ObjTmp[0] = CNewGuiDataID;//临时值
                 ObjTmp[1] = BoreID;
                 ObjTmp[2] = GuiID;
                 ObjTmp[3] = DestValue;
@@ -977,7 +977,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 ObjTmp[7] = m_FirstAdminLoginID;
                 // The eight values follow the column order of the bore SELECT: BoreDataID, BoreID,
                 // GuiID, GuiSrcValue, GuiDestValue, UseState, GaugerName, OperatorID.
-                DataRow dr = m_BoreGuiDataTable.Rows.Add(ObjTmp);
+                m_BoreGuiDataTable.Rows.Add(ObjTmp);
                 return true;
             }
             catch (Exception ex)
@@ -997,7 +997,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 if (!("," + m_GuiIDCollByDimensionType[CBoreDepthData] + ",").Contains("," + GuiID + ",")) return false;
                 if (Math.Abs(GetGuiSourceValue(BoreID, GuiID,Depth)-0)>1e-05) return false;
                 Object[] ObjTmp = new Object[9];
-                ObjTmp[0] = -1;//临时值
+                ObjTmp[0] = CNewGuiDataID;//临时值
                 ObjTmp[1] = BoreID;
                 ObjTmp[2] = Depth;
                 ObjTmp[3] = GuiID;
@@ -1009,7 +1009,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 ObjTmp[8] = m_FirstAdminLoginID;
                 // The nine values follow the column order of the depth SELECT, where Depth comes
                 // before GuiID. This differs from the parameter order of this method.
-                DataRow dr = m_DepthGuiDataTable.Rows.Add(ObjTmp);
+                m_DepthGuiDataTable.Rows.Add(ObjTmp);
                 return true;
             }
             catch (Exception ex)
