@@ -139,7 +139,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 {
                     // Each indicator starts red and stays red only if every returned history value
                     // overflows. The first value that fails breaks the loop and sets green.
-                    EnumForecastSynGrade EnumForecastSynGrade1 = EnumForecastSynGrade.Red;
+                    EnumForecastSynGrade EnumForecastSynCurGradeGui = EnumForecastSynGrade.Red;
                     WFPGuiBaseInfo myGui = m_CurWorkFaceGuiDataInfo.GetGuiInfo(myGuiID);
                     SortedList<int, double> CurGuiDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, myGui.GuiID, nMaxCheckLoopCount1);
                     foreach (double myGuiDestValue in CurGuiDestValue.Values)
@@ -173,23 +173,23 @@ namespace IXVOTEC.MSRP.WFPServer
                             if (QunGuiValueInfo.CheckQunGuiValueOverflow(
                                 AllQunGuiValueInfo, myGuiDestValue / CritialValueRatio1, DependOtherGuiQunGuiValueInfo))
                             {
-                                EnumForecastSynGrade1 = EnumForecastSynGrade.Red;
+                                EnumForecastSynCurGradeGui = EnumForecastSynGrade.Red;
                             }
                             else
                             {
-                                EnumForecastSynGrade1 = EnumForecastSynGrade.Green;
+                                EnumForecastSynCurGradeGui = EnumForecastSynGrade.Green;
                                 break;
                             }                        
                         }
                         else
                         {
-                            EnumForecastSynGrade1 = EnumForecastSynGrade.Green;
+                            EnumForecastSynCurGradeGui = EnumForecastSynGrade.Green;
                             break;
                         }
                     }
                     // The Count > 0 test keeps an indicator with no history from staying at its
                     // initial red. An empty history never produces an alert.
-                    if ((CurGuiDestValue.Count > 0) && (EnumForecastSynGrade1 == EnumForecastSynGrade.Red))
+                    if ((CurGuiDestValue.Count > 0) && (EnumForecastSynCurGradeGui == EnumForecastSynGrade.Red))
                     {
                         EnumForecastSynGradeRawData = EnumForecastSynGrade.Red;
                         double CritialValuePercentage1 = 100f * CritialValueRatio1;
@@ -211,7 +211,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     //对原始数据的每个钻孔指标的历史值是否连续N次超过临界值进行判断
                     foreach (int myGuiID in EnumGuiEffectTypeGuiIDList[EnumGuiEffectType.RawData])
                     {
-                        EnumForecastSynGrade EnumForecastSynGrade1 = EnumForecastSynGrade.Yellow;
+                        EnumForecastSynGrade EnumForecastSynCurGradeGui = EnumForecastSynGrade.Yellow;
                         WFPGuiBaseInfo myGui = m_CurWorkFaceGuiDataInfo.GetGuiInfo(myGuiID);
 
                         SortedList<int, double> CurGuiDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, myGui.GuiID, nMaxCheckLoopCount2);
@@ -255,20 +255,20 @@ namespace IXVOTEC.MSRP.WFPServer
                                 if (!QunGuiValueInfo.CheckQunGuiValueOverflow(
                                     AllQunGuiValueInfo, myGuiDestValue / CritialValueRatio2, DependOtherGuiQunGuiValueInfo))
                                 {
-                                    EnumForecastSynGrade1 = EnumForecastSynGrade.Green;
+                                    EnumForecastSynCurGradeGui = EnumForecastSynGrade.Green;
                                     break;
                                 }
                             }
                             else
                             {
-                                EnumForecastSynGrade1 = EnumForecastSynGrade.Green;
+                                EnumForecastSynCurGradeGui = EnumForecastSynGrade.Green;
                                 break;
                             }
                         }
                         // Orange needs a full history: exactly the configured number of cycles,
                         // not fewer. It also needs the IsIncream flag still set and no value that
                         // failed the overflow check.
-                        if (((CurGuiDestValue.Count == nMaxCheckLoopCount2) && IsIncream) && (EnumForecastSynGrade1 == EnumForecastSynGrade.Yellow))
+                        if (((CurGuiDestValue.Count == nMaxCheckLoopCount2) && IsIncream) && (EnumForecastSynCurGradeGui == EnumForecastSynGrade.Yellow))
                         {
                             EnumForecastSynGradeRawData = EnumForecastSynGrade.Yellow;
                             double CritialValuePercentage2 = 100f * CritialValueRatio2;
@@ -286,7 +286,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 double CritialValueRatio3 = myForecastRuleControl.AllRuleInfo[3].Param1Value;
                 foreach (int myGuiID in EnumGuiEffectTypeGuiIDList[EnumGuiEffectType.Time])
                 {
-                    EnumForecastSynGrade EnumForecastSynGrade1 = EnumForecastSynGrade.Red;
+                    EnumForecastSynGrade EnumForecastSynCurGradeGui = EnumForecastSynGrade.Red;
                     WFPGuiBaseInfo myGui = m_CurWorkFaceGuiDataInfo.GetGuiInfo(myGuiID);
                     SortedList<int, double> CurGuiDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, myGui.GuiID, nMaxCheckLoopCount3);
                     foreach (double myGuiDestValue in CurGuiDestValue.Values)
@@ -312,21 +312,21 @@ namespace IXVOTEC.MSRP.WFPServer
                             if (QunGuiValueInfo.CheckQunGuiValueOverflow(
                                 AllQunGuiValueInfo, myGuiDestValue / CritialValueRatio3, DependOtherGuiQunGuiValueInfo))
                             {
-                                EnumForecastSynGrade1 = EnumForecastSynGrade.Red;
+                                EnumForecastSynCurGradeGui = EnumForecastSynGrade.Red;
                             }
                             else
                             {
-                                EnumForecastSynGrade1 = EnumForecastSynGrade.Green;
+                                EnumForecastSynCurGradeGui = EnumForecastSynGrade.Green;
                                 break;
                             }
                         }
                         else
                         {
-                            EnumForecastSynGrade1 = EnumForecastSynGrade.Green;
+                            EnumForecastSynCurGradeGui = EnumForecastSynGrade.Green;
                             break;
                         }
                     }
-                    if ((CurGuiDestValue.Count > 0) && (EnumForecastSynGrade1 == EnumForecastSynGrade.Red))
+                    if ((CurGuiDestValue.Count > 0) && (EnumForecastSynCurGradeGui == EnumForecastSynGrade.Red))
                     {
                         EnumForecastSynGradeTime = EnumForecastSynGrade.Red;
                         double CritialValuePercentage3 = 100f * CritialValueRatio3;
@@ -342,7 +342,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     double CritialValueRatio4 = myForecastRuleControl.AllRuleInfo[4].Param1Value;
                     foreach (int myGuiID in EnumGuiEffectTypeGuiIDList[EnumGuiEffectType.Time])
                     {
-                        EnumForecastSynGrade EnumForecastSynGrade1 = EnumForecastSynGrade.Yellow;
+                        EnumForecastSynGrade EnumForecastSynCurGradeGui = EnumForecastSynGrade.Yellow;
                         WFPGuiBaseInfo myGui = m_CurWorkFaceGuiDataInfo.GetGuiInfo(myGuiID);
                         SortedList<int, double> CurGuiDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, myGui.GuiID, nMaxCheckLoopCount4);
 
@@ -383,17 +383,17 @@ namespace IXVOTEC.MSRP.WFPServer
                                 if (!QunGuiValueInfo.CheckQunGuiValueOverflow(
                                     AllQunGuiValueInfo, myGuiDestValue / CritialValueRatio4, DependOtherGuiQunGuiValueInfo))
                                 {
-                                    EnumForecastSynGrade1 = EnumForecastSynGrade.Green;
+                                    EnumForecastSynCurGradeGui = EnumForecastSynGrade.Green;
                                     break;
                                 }
                             }
                             else
                             {
-                                EnumForecastSynGrade1 = EnumForecastSynGrade.Green;
+                                EnumForecastSynCurGradeGui = EnumForecastSynGrade.Green;
                                 break;
                             }
                         }
-                        if (((CurGuiDestValue.Count == nMaxCheckLoopCount4) && IsIncream) && (EnumForecastSynGrade1 == EnumForecastSynGrade.Yellow))
+                        if (((CurGuiDestValue.Count == nMaxCheckLoopCount4) && IsIncream) && (EnumForecastSynCurGradeGui == EnumForecastSynGrade.Yellow))
                         {
                             EnumForecastSynGradeTime = EnumForecastSynGrade.Yellow;
                             double CritialValuePercentage4 = 100f * CritialValueRatio4;

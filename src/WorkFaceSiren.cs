@@ -155,7 +155,7 @@ namespace IXVOTEC.MSRP.WFPServer
                                 SortedList<int, double> hisDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, curGuiInfo.GuiID, 3);
                                 // The grade starts at 临界 and any one history value under 90% of
                                 // the limit drops it to 正常. Only an unbroken run keeps it at 临界.
-                                EnumSirenSynGrade e1 = EnumSirenSynGrade.临界;
+                                EnumSirenSynGrade hisSynGrade = EnumSirenSynGrade.临界;
                                 foreach (double item in hisDestValue.Values)
                                 {
                                     // History values are divided by 0.9 so that the limit check
@@ -163,7 +163,7 @@ namespace IXVOTEC.MSRP.WFPServer
                                     // limit. For example, a history value of 2.7 is tested as 3.0;
                                     // if 3.0 overflows, 2.7 was already at 90% of a limit of 3.0
                                     // or less.
-                                    double criticalDestValue = (double)item / 0.9;
+                                    double criticalDestValue = item / 0.9;
                                     List<QunGuiValueInfo> tempQunGuiValueList = m_AllQunGuiValueInfoDict[curGuiInfo.GuiID];
                                     Dictionary<int, double> tempDict = new Dictionary<int, double>();
                                     foreach (QunGuiValueInfo qunValueInfo in tempQunGuiValueList)
@@ -178,23 +178,23 @@ namespace IXVOTEC.MSRP.WFPServer
                                     }
                                     if (criticalDestValue > 1e-05)
                                     {
-                                        bool b1 = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, tempDict);
-                                        if (!b1)
+                                        bool isOverflow = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, tempDict);
+                                        if (!isOverflow)
                                         {
-                                            e1 = EnumSirenSynGrade.正常;
+                                            hisSynGrade = EnumSirenSynGrade.正常;
                                             break;
                                         }
                                     }
                                     else
                                     {
-                                        e1 = EnumSirenSynGrade.正常;
+                                        hisSynGrade = EnumSirenSynGrade.正常;
                                         break;
                                     }
                                 }
-                                // A short history leaves e1 at 临界 for lack of a value under 90%,
+                                // A short history leaves hisSynGrade at 临界 for lack of a value under 90%,
                                 // so the count test is what stops a face with fewer than three past
                                 // cycles from warning, as the borehole check does.
-                                if (hisDestValue.Count == 3 && e1 == EnumSirenSynGrade.临界)
+                                if (hisDestValue.Count == 3 && hisSynGrade == EnumSirenSynGrade.临界)
                                 {
                                     if (workFaceSynGrade == EnumSirenSynGrade.正常)
                                         workFaceSynGrade = EnumSirenSynGrade.临界;
@@ -211,7 +211,7 @@ namespace IXVOTEC.MSRP.WFPServer
                                 SortedList<int, double> hisDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, curGuiInfo.GuiID, 1);
                                 if (hisDestValue.Count > 0)
                                 {
-                                    EnumSirenSynGrade e1 = EnumSirenSynGrade.临界;
+                                    EnumSirenSynGrade hisSynGrade = EnumSirenSynGrade.临界;
                                     // Only the single most recent history value is tested, against
                                     // the same 90% rule as the three-cycle check.
                                     double criticalDestValue = hisDestValue.Values[0] / 0.9;
@@ -229,13 +229,13 @@ namespace IXVOTEC.MSRP.WFPServer
                                     }
                                     if (criticalDestValue > 1e-05)
                                     {
-                                        bool b1 = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, tempDict);
-                                        if (b1)
-                                            e1 = EnumSirenSynGrade.临界;
-                                        else e1 = EnumSirenSynGrade.正常;
+                                        bool isOverflow = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, tempDict);
+                                        if (isOverflow)
+                                            hisSynGrade = EnumSirenSynGrade.临界;
+                                        else hisSynGrade = EnumSirenSynGrade.正常;
 
                                         //上一循环超标.
-                                        if (e1 == EnumSirenSynGrade.临界)
+                                        if (hisSynGrade == EnumSirenSynGrade.临界)
                                         {
                                             if (workFaceSynGrade == EnumSirenSynGrade.正常)
                                                 workFaceSynGrade = EnumSirenSynGrade.临界;
@@ -243,7 +243,7 @@ namespace IXVOTEC.MSRP.WFPServer
                                             precuationMessage += "\"" + curGuiInfo.GuiChName + "\"指标值上个预测循环超标,";
                                         }
                                     }
-                                    else e1 = EnumSirenSynGrade.正常;
+                                    else hisSynGrade = EnumSirenSynGrade.正常;
                                 }
                             }
 
@@ -442,10 +442,10 @@ namespace IXVOTEC.MSRP.WFPServer
                         {
                             Dictionary<int, double> qunGuiValueDict = null;
                             SortedList<int, double> hisDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, curGuiInfo.GuiID, 3);
-                            EnumSirenSynGrade e1 = EnumSirenSynGrade.临界;
+                            EnumSirenSynGrade hisSynGrade = EnumSirenSynGrade.临界;
                             foreach (double item in hisDestValue.Values)
                             {
-                                double criticalDestValue = (double)item / 0.9;
+                                double criticalDestValue = item / 0.9;
                                 List<QunGuiValueInfo> tempQunGuiValueList = m_AllQunGuiValueInfoDict[curGuiInfo.GuiID];
                                 qunGuiValueDict = new Dictionary<int, double>();
                                 foreach (QunGuiValueInfo qunValueInfo in tempQunGuiValueList)
@@ -460,38 +460,38 @@ namespace IXVOTEC.MSRP.WFPServer
                                 }
                                 if (criticalDestValue > 1e-05)
                                 {
-                                    bool b1 = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, qunGuiValueDict);
-                                    if (!b1)
+                                    bool isOverflow = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, qunGuiValueDict);
+                                    if (!isOverflow)
                                     {
-                                        e1 = EnumSirenSynGrade.正常;
+                                        hisSynGrade = EnumSirenSynGrade.正常;
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    e1 = EnumSirenSynGrade.正常;
+                                    hisSynGrade = EnumSirenSynGrade.正常;
                                     break;
                                 }
                             }
                             // Boreholes need exactly three history cycles, not just any. With
-                            // fewer cycles, e1 is forced to 正常 so the last-cycle check below still
+                            // fewer cycles, hisSynGrade is forced to 正常 so the last-cycle check below still
                             // runs.
-                            if (hisDestValue.Count == 3 && e1 == EnumSirenSynGrade.临界)
+                            if (hisDestValue.Count == 3 && hisSynGrade == EnumSirenSynGrade.临界)
                             {
                                 if (workFaceSynGrade == EnumSirenSynGrade.正常)
                                     workFaceSynGrade = EnumSirenSynGrade.临界;
                                 precuationMessage += "\"" + curGuiInfo.GuiChName + "\"值连续三个循环超过临界值的90%,";
                             }
-                            else e1 = EnumSirenSynGrade.正常;
+                            else hisSynGrade = EnumSirenSynGrade.正常;
 
                             // The last-cycle check is reached only when the three-cycle run did
                             // not hold, so one indicator never gets both messages.
-                            if (e1 != EnumSirenSynGrade.临界)
+                            if (hisSynGrade != EnumSirenSynGrade.临界)
                             {
                                 SortedList<int, double> curBoreRoundHisDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, curGuiInfo.GuiID, 1);
                                 if (curBoreRoundHisDestValue.Count > 0)
                                 {
-                                    e1 = EnumSirenSynGrade.临界;
+                                    hisSynGrade = EnumSirenSynGrade.临界;
                                     double criticalDestValue = curBoreRoundHisDestValue.Values[0] / 0.9;
                                     List<QunGuiValueInfo> tempQunGuiValueList = m_AllQunGuiValueInfoDict[curGuiInfo.GuiID];
                                     Dictionary<int, double> tempDict = new Dictionary<int, double>();
@@ -507,12 +507,12 @@ namespace IXVOTEC.MSRP.WFPServer
                                     }
                                     if (criticalDestValue > 1e-05)
                                     {
-                                        bool b1 = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, tempDict);
-                                        if (!b1)
-                                            e1 = EnumSirenSynGrade.正常;
+                                        bool isOverflow = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, tempDict);
+                                        if (!isOverflow)
+                                            hisSynGrade = EnumSirenSynGrade.正常;
                                     }
-                                    else e1 = EnumSirenSynGrade.正常;
-                                    if (e1 == EnumSirenSynGrade.临界)
+                                    else hisSynGrade = EnumSirenSynGrade.正常;
+                                    if (hisSynGrade == EnumSirenSynGrade.临界)
                                     {
                                         // This branch replaces every grade except 字典超限 with 临界.
                                         // That differs from the other branches, which only raise
@@ -625,10 +625,10 @@ namespace IXVOTEC.MSRP.WFPServer
                         {
                             Dictionary<int, double> qunGuiValueDict = null;
                             SortedList<int, double> hisDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, curGuiInfo.GuiID, 3);
-                            EnumSirenSynGrade e1 = EnumSirenSynGrade.临界;
+                            EnumSirenSynGrade hisSynGrade = EnumSirenSynGrade.临界;
                             foreach (double item in hisDestValue.Values)
                             {
-                                double criticalDestValue = (double)item / 0.9;
+                                double criticalDestValue = item / 0.9;
                                 List<QunGuiValueInfo> tempQunGuiValueList = m_AllQunGuiValueInfoDict[curGuiInfo.GuiID];
                                 qunGuiValueDict = new Dictionary<int, double>();
                                 foreach (QunGuiValueInfo qunValueInfo in tempQunGuiValueList)
@@ -643,33 +643,33 @@ namespace IXVOTEC.MSRP.WFPServer
                                 }
                                 if (criticalDestValue > 1e-05)
                                 {
-                                    bool b1 = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, qunGuiValueDict);
-                                    if (!b1)
+                                    bool isOverflow = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, qunGuiValueDict);
+                                    if (!isOverflow)
                                     {
-                                        e1 = EnumSirenSynGrade.正常;
+                                        hisSynGrade = EnumSirenSynGrade.正常;
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    e1 = EnumSirenSynGrade.正常;
+                                    hisSynGrade = EnumSirenSynGrade.正常;
                                     break;
                                 }
                             }
-                            if (hisDestValue.Count == 3 && e1 == EnumSirenSynGrade.临界)
+                            if (hisDestValue.Count == 3 && hisSynGrade == EnumSirenSynGrade.临界)
                             {
                                 if (workFaceSynGrade == EnumSirenSynGrade.正常)
                                     workFaceSynGrade = EnumSirenSynGrade.临界;
                                 precuationMessage += "\"" + curGuiInfo.GuiChName + "\"值连续三个循环超过临界值的90%,";
                             }
-                            else e1 = EnumSirenSynGrade.正常;
+                            else hisSynGrade = EnumSirenSynGrade.正常;
 
-                            if (e1 != EnumSirenSynGrade.临界)
+                            if (hisSynGrade != EnumSirenSynGrade.临界)
                             {
                                 SortedList<int, double> curBoreRoundHisDestValue = WorkFaceGuiValueCalc.GetHistoryGuiDestValue(m_CurWorkFaceInfo.WorkFaceCode, curGuiInfo.GuiID, 1);
                                 if (curBoreRoundHisDestValue.Count > 0)
                                 {
-                                    e1 = EnumSirenSynGrade.临界;
+                                    hisSynGrade = EnumSirenSynGrade.临界;
                                     double criticalDestValue = curBoreRoundHisDestValue.Values[0] / 0.9;
                                     List<QunGuiValueInfo> tempQunGuiValueList = m_AllQunGuiValueInfoDict[curGuiInfo.GuiID];
                                     Dictionary<int, double> tempDict = new Dictionary<int, double>();
@@ -685,15 +685,15 @@ namespace IXVOTEC.MSRP.WFPServer
                                     }
                                     if (criticalDestValue > 1e-05)
                                     {
-                                        bool b1 = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, tempDict);
-                                        if (!b1)
-                                            e1 = EnumSirenSynGrade.正常;
+                                        bool isOverflow = QunGuiValueInfo.CheckQunGuiValueOverflow(tempQunGuiValueList, criticalDestValue, tempDict);
+                                        if (!isOverflow)
+                                            hisSynGrade = EnumSirenSynGrade.正常;
                                     }
-                                    else e1 = EnumSirenSynGrade.正常;
+                                    else hisSynGrade = EnumSirenSynGrade.正常;
                                     // For borehole depths the last-cycle warning also needs a
                                     // non-empty threshold list. The borehole branch above has no
                                     // such test.
-                                    if (tempQunGuiValueList.Count > 0 && e1 == EnumSirenSynGrade.临界)
+                                    if (tempQunGuiValueList.Count > 0 && hisSynGrade == EnumSirenSynGrade.临界)
                                     {
                                         if (workFaceSynGrade != EnumSirenSynGrade.字典超限)
                                             workFaceSynGrade = EnumSirenSynGrade.临界;
