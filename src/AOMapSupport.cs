@@ -40,7 +40,6 @@ namespace IXVOTEC.MSRP.WFPServer
                 double m_MTunLength = 0.0;
                 double m_WTunLength = 0.0;
                 int CoalLogID = 0;
-                string CoalFaceID;
                 string MachTunnID;
                 string WindTunnID;
 
@@ -257,25 +256,25 @@ namespace IXVOTEC.MSRP.WFPServer
         //提取单个巷道的距离
         private static void GetSingleTunnel(IPointCollection pDestPointColl, IPointCollection pVerPointCol, int StartIdx, int EndIdx)
         {
-            object missing;
+            object after;
             if (StartIdx < EndIdx)
             {
                 for (int i = StartIdx; i <= EndIdx; i++)
                 {
                     // Each point is inserted after the current last point, so the order of
                     // appending is kept.
-                    missing = pDestPointColl.PointCount - 1;
-                    object missing1 = System.Reflection.Missing.Value;
-                    pDestPointColl.AddPoint(pVerPointCol.Point[i], ref missing1, ref missing);
+                    after = pDestPointColl.PointCount - 1;
+                    object before = System.Reflection.Missing.Value;
+                    pDestPointColl.AddPoint(pVerPointCol.Point[i], ref before, ref after);
                 }
             }
             else
             {
                 for (int i = StartIdx; i >= EndIdx; i--)
                 {
-                    missing = pDestPointColl.PointCount - 1;
-                    object missing1 = System.Reflection.Missing.Value;
-                    pDestPointColl.AddPoint(pVerPointCol.Point[i], ref missing1, ref missing);
+                    after = pDestPointColl.PointCount - 1;
+                    object before = System.Reflection.Missing.Value;
+                    pDestPointColl.AddPoint(pVerPointCol.Point[i], ref before, ref after);
                 }
             }
         }
