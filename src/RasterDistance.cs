@@ -101,7 +101,7 @@ namespace IXVOTEC.MSRP.WFPServer
             MapToPixel(pPnt.X, pPnt.Y, out iCol, out iRow);
             // The point must lie inside the raster extent. MapToPixel does not clamp, so an
             // outside point yields a row or column off the grid here.
-            double dHeightDiv = Math.Abs(Convert.ToDouble(getPixelValue(iRow, iCol)) - pPnt.Z);
+            double dHeightDiv = Math.Abs(getPixelValue(iRow, iCol) - pPnt.Z);
 
             double dDistance;
             //计算范围
@@ -128,7 +128,7 @@ namespace IXVOTEC.MSRP.WFPServer
                 for (iRowIndex = iRowBegin; iRowIndex <= iRowEnd; iRowIndex++)
                 {
                     PixelToMap(iColIndex, iRowIndex, out x, out y);
-                    z = Convert.ToDouble(getPixelValue(iRowIndex, iColIndex));
+                    z = getPixelValue(iRowIndex, iColIndex);
                     dTemp = getPointDistanceToPoint(dx, dy, dz, x, y, z);
                     if (dTemp < dDistance)
                     {

@@ -164,9 +164,8 @@ namespace IXVOTEC.MSRP.WFPServer
                             if (GuiValue != 32767)
                             {
                                 int GuiDestNum = temQulGuiInfo.GetProportionBaseOnInputNum(GuiDestValue);
-                                double dou_Value = GuiDestNum;
                                 //更新指标目标值
-                                m_CurWorkFaceGuiDataInfo.UpdateGuiDestValue(temQulGuiInfo.GuiID, dou_Value);
+                                m_CurWorkFaceGuiDataInfo.UpdateGuiDestValue(temQulGuiInfo.GuiID, GuiDestNum);
                             }
 
                         }
@@ -765,7 +764,7 @@ namespace IXVOTEC.MSRP.WFPServer
                     // newest first.
                     string fetchSql = "SELECT TOP " + AdvanceLoops.ToString() + " PreMasterID FROM " + PreMasterName + " WHERE FaceID=@FaceID AND PreStepType=" + ((int)EnumPrewarningStepType.EnumCalcBaseOnAdvanced).ToString() + " AND PreUseType=" + ((int)EnumPrewarningCalcType.EnumPrewarningCalcAutoExecute).ToString() + " ORDER BY PreMasterID DESC";
                     SqlCommand myCommand = new SqlCommand(fetchSql, myConn);
-                    myCommand.Parameters.AddWithValue("@FaceID", (object)CurWorkFaceCode ?? "");
+                    myCommand.Parameters.AddWithValue("@FaceID", CurWorkFaceCode ?? "");
                     myConn.Open();
                     SqlDataReader myReader = myCommand.ExecuteReader();
                     while (myReader.Read())
